@@ -1,0 +1,42 @@
+using ActiproSoftware.SyntaxEditor;
+using ActiproSoftware.SyntaxEditor.Commands;
+
+namespace TabbedSyntaxEditor.Editor.Commands
+{
+    /// <summary>
+    /// Toggles the code folding node under the cursor.
+    /// </summary>
+    public class ToggleCurrNodeCommand : EditCommand
+    {
+        /// <summary>
+        /// May be null; Execute then does nothing.
+        /// </summary>
+        private ToSyntaxEditor editor;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="editor">The document editor.</param>
+        public ToggleCurrNodeCommand(ToSyntaxEditor editor)
+        {
+            this.editor = editor;
+        }
+
+        #region Execute
+
+        /// <summary>
+        /// Executes the command.
+        /// </summary>
+        /// <param name="context">An <see cref="EditCommandContext"/> containing contextual information about the edit command.</param>
+        public override void Execute(EditCommandContext context)
+        {
+            // A null editor makes the command a no-op rather than throwing.
+            if (this.editor != null)
+            {
+                editor.ToggleCurrNode();
+            }
+        }
+
+        #endregion
+    }
+}
