@@ -197,8 +197,8 @@ namespace TabbedSyntaxEditor
             switch (options.SearchType)
             {
                 case FindReplaceSearchType.Normal: editorOptions.PatternProvider = ActiproSoftware.Text.Searching.SearchPatternProviders.Normal; break;
-                case FindReplaceSearchType.Wildcards: editorOptions.PatternProvider = ActiproSoftware.Text.Searching.SearchPatternProviders.Wildcard; break;
-                case FindReplaceSearchType.RegularExpressions: editorOptions.PatternProvider = ActiproSoftware.Text.Searching.SearchPatternProviders.RegularExpression; break;
+                case FindReplaceSearchType.Wildcard: editorOptions.PatternProvider = ActiproSoftware.Text.Searching.SearchPatternProviders.Wildcard; break;
+                case FindReplaceSearchType.RegularExpression: editorOptions.PatternProvider = ActiproSoftware.Text.Searching.SearchPatternProviders.RegularExpression; break;
             }
 
             return editorOptions;

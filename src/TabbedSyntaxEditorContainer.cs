@@ -70,24 +70,6 @@ namespace TabbedSyntaxEditor
     }
 
     /// <summary>
-    /// Constant values exposed to COM clients as read-only properties.
-    /// </summary>
-    [ComVisible(true)]
-    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IToEditorConstants
-    {
-        /// <summary>
-        /// Message id the host can use to recognise external file modification notifications.
-        /// </summary>
-        int DocumentExternalModificationMsgId { get; }
-
-        string LangKeyNone { get; }
-        string LangKeyVBSDIAdem { get; }
-        string LangKeyVBS { get; }
-
-    }
-
-    /// <summary>
     /// Settings shared across documents, such as the find dialog defaults.
     /// </summary>
     [ComVisible(true)]

@@ -10,7 +10,6 @@ using System.Drawing.Imaging;
 using TabbedSyntaxEditor.Editor;
 using ActiproSoftware.Text;
 using ActiproSoftware.Drawing;
-using TabbedSyntaxEditor.Commands;
 using ActiproSoftware.WinUICore.Commands;
 
 namespace TabbedSyntaxEditor.Editor

@@ -203,6 +203,7 @@ namespace TabbedSyntaxEditor.Editor
         UTF7,
         UTF8,
         UTF32,
+        PER_FILE,
     };
 
     /// <summary>

@@ -8,13 +8,10 @@ using LangAddOn.Language;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using TabbedSyntaxEditor.Editor.CodeSnippetStuff;
-using TabbedSyntaxEditor.Editor.CommandGroups;
 using TabbedSyntaxEditor.Editor.Commands;
 using TabbedSyntaxEditor.Editor.Indicators;
 using TabbedSyntaxEditor.Editor.Selection;
 using TabbedSyntaxEditor.Languages;
-using TabbedSyntaxEditor.Languages.Python;
 using WPFLib;
 
 namespace TabbedSyntaxEditor.Editor

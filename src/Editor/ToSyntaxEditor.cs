@@ -9,8 +9,6 @@ using ActiproSoftware.Drawing;
 using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.WinUICore.Commands;
 using LangAddOn.Language;
-using TabbedSyntaxEditor.Commands;
-using TabbedSyntaxEditor.Editor.ContextMenu;
 using TabbedSyntaxEditor.GUI;
 using TabbedSyntaxEditor.TabulatorStuff;
 
@@ -1029,7 +1027,7 @@ namespace TabbedSyntaxEditor.Editor
                     editor = new VbsEditor(this);
                     break;
                 default:
-                    editor = new PythonEditor(this);
+                    editor = CreatePythonEditor();
                     break;
             }           
           
@@ -1053,6 +1051,15 @@ namespace TabbedSyntaxEditor.Editor
 
         ~ToSyntaxEditor()
         {
+        }
+
+        /// <summary>
+        /// Kept out of the constructor, so that a runtime without WPF fails only when a Python
+        /// editor is really created.
+        /// </summary>
+        private ILanguageEditor CreatePythonEditor()
+        {
+            return new PythonEditor(this);
         }
 
 

@@ -1,5 +1,4 @@
 using ActiproSoftware.Text.Undo;
-using ActiproSoftware.Text.Bookmarks;
 
 namespace TabbedSyntaxEditor.Editor
 {

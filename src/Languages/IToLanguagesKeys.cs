@@ -7,17 +7,7 @@ using System.Printing;
 
 using ActiproSoftware.Text;
 using ActiproSoftware.Text.Implementation;
-using ActiproSoftware.Text.Languages.CSharp.Implementation;
-using ActiproSoftware.Text.Languages.DotNet;
-using ActiproSoftware.Text.Languages.DotNet.Reflection;
-using ActiproSoftware.Text.Languages.DotNet.Reflection.Implementation;
 using ActiproSoftware.Text.Languages.Python.Implementation;
-using ActiproSoftware.UI.Xaml.Controls.SyntaxEditor.Printing;
-using ActiproSoftware.UI.Xaml.Controls.SyntaxEditor;
-using ActiproSoftware.UI.Xaml.Controls.SyntaxEditor.Addons.DotNet;
-using ActiproSoftware.UI.Xaml.Controls.SyntaxEditor.Addons.DotNet.ToolTips;
-using ActiproSoftware.UI.Xaml.Controls.SyntaxEditor.Addons.Python;
-using ActiproSoftware.UI.Xaml.Controls.SyntaxEditor.Addons.Python.ToolTips;
 using ActiproSoftware.Windows.Media;
 
 namespace TabbedSyntaxEditor.Languages

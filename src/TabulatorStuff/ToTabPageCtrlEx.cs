@@ -51,7 +51,7 @@ namespace TabbedSyntaxEditor.TabulatorStuff
             // and leftRightImages stays empty.
             if (!HideTabs)
             {
-                Bitmap ico = TabbedSyntaxEditor.TabulatorStuff.Resource.TabIcons;
+                Bitmap ico = TabbedSyntaxEditor.Resource.TabIcons;
                 if (ico != null)
                 {
                     // White pixels in the strip become transparent before it is split into 16x16

@@ -8,6 +8,7 @@ namespace LangAddOn.Python {
 
     using Lang = LangAddOn.Language;
     using LangAddOn.Language;
+    using TabbedSyntaxEditor;
 
     /// <summary>
     /// Python language entry. Highlighting lookups map style keys to editor classification types.

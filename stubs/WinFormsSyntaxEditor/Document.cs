@@ -1,0 +1,1156 @@
+// Part of the stand-in for the WinForms syntax-editor library (namespace ActiproSoftware.SyntaxEditor).
+// Written from the callers in src/, not from the real library.
+// The document: one text buffer (line breaks kept as "\n"), lines, positions, tokens, undo and outlining.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+
+namespace ActiproSoftware.SyntaxEditor
+{
+    #region Enums
+
+    /// <summary>
+    /// Options of a document modification.
+    /// </summary>
+    [Flags]
+    public enum DocumentModificationOptions
+    {
+        None = 0,
+        /// <summary>The views are not scrolled or repainted for this change.</summary>
+        DoNotUpdateUI = 1,
+        /// <summary>The inserted text stays selected.</summary>
+        PreserveSelection = 2,
+    }
+
+    /// <summary>
+    /// Kind of a document modification (kept with the undo step).
+    /// </summary>
+    public enum DocumentModificationType
+    {
+        Default,
+        UserAction,
+        Typing,
+        Delete,
+        Paste,
+        Undo,
+        Redo,
+    }
+
+    /// <summary>
+    /// Folding mode of a document.
+    /// </summary>
+    public enum OutliningMode
+    {
+        None,
+        Manual,
+        Automatic,
+    }
+
+    #endregion
+
+    /// <summary>
+    /// A text document. The text is one buffer; offsets are character indices into it.
+    /// </summary>
+    public class Document : ISemanticParseDataTarget
+    {
+        #region Fields
+
+        private string m_text = "";
+        private int[] m_lineStarts = new int[] { 0 };
+        private bool m_linesValid = true;
+        private string m_filename = "";
+        private bool m_modified;
+        private int m_tabSize = 4;
+
+        #endregion
+
+        /// <summary>
+        /// Creates an empty document.
+        /// </summary>
+        public Document()
+        {
+            Lines = new DocumentLineCollection(this);
+            Outlining = new OutliningManager(this);
+            Tokens = new TokenCollection(this);
+            LineIndicators = new LineIndicatorCollection(this);
+            UndoRedo = new UndoRedo(this);
+            LineModificationMarkingEnabled = false;
+            LexicalParsingEnabled = true;
+            SemanticParsingEnabled = true;
+        }
+
+        #region Events
+
+        /// <summary>
+        /// Raised when Modified changes.
+        /// </summary>
+        public event EventHandler ModifiedChanged;
+
+        /// <summary>
+        /// Raised after every text change.
+        /// </summary>
+        public event EventHandler<DocumentModificationEventArgs> TextChanged;
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The whole text ("\n" line breaks). Setting it replaces the text as one edit.
+        /// </summary>
+        public string Text
+        {
+            get { return m_text; }
+            set { ReplaceText(0, m_text.Length, value ?? "", DocumentModificationType.Default, DocumentModificationOptions.None, true, true); }
+        }
+
+        /// <summary>
+        /// Number of characters.
+        /// </summary>
+        public int Length
+        {
+            get { return m_text.Length; }
+        }
+
+        /// <summary>
+        /// The file path; never null.
+        /// </summary>
+        public string Filename
+        {
+            get { return m_filename; }
+            set { m_filename = value ?? ""; }
+        }
+
+        /// <summary>
+        /// The dirty flag.
+        /// </summary>
+        public bool Modified
+        {
+            get { return m_modified; }
+            set
+            {
+                if (m_modified != value)
+                {
+                    m_modified = value;
+                    ModifiedChanged?.Invoke(this, EventArgs.Empty);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Blocks edits through the edit methods, commands and typing.
+        /// </summary>
+        public bool ReadOnly { get; set; }
+
+        /// <summary>
+        /// The lines.
+        /// </summary>
+        public DocumentLineCollection Lines { get; }
+
+        /// <summary>
+        /// Folding state.
+        /// </summary>
+        public OutliningManager Outlining { get; }
+
+        /// <summary>
+        /// Token access.
+        /// </summary>
+        public TokenCollection Tokens { get; }
+
+        /// <summary>
+        /// Indicators attached to lines.
+        /// </summary>
+        public LineIndicatorCollection LineIndicators { get; }
+
+        /// <summary>
+        /// Undo history.
+        /// </summary>
+        public UndoRedo UndoRedo { get; }
+
+        /// <summary>
+        /// The current language, or null for plain text.
+        /// </summary>
+        public SyntaxLanguage Language { get; set; }
+
+        /// <summary>
+        /// Per-document data kept by the language.
+        /// </summary>
+        public object LanguageData { get; set; }
+
+        /// <summary>
+        /// Lexing (highlighting) on or off.
+        /// </summary>
+        public bool LexicalParsingEnabled { get; set; }
+
+        /// <summary>
+        /// Background semantic parsing on or off.
+        /// </summary>
+        public bool SemanticParsingEnabled { get; set; }
+
+        /// <summary>
+        /// Marks changed lines; switching it off clears the marks.
+        /// </summary>
+        public bool LineModificationMarkingEnabled { get; set; }
+
+        /// <summary>
+        /// Result of the last semantic parse, or null.
+        /// </summary>
+        public object SemanticParseData { get; set; }
+
+        /// <summary>
+        /// Tab width in characters (at least 1).
+        /// </summary>
+        public int TabSize
+        {
+            get { return m_tabSize; }
+            set { m_tabSize = Math.Max(1, value); }
+        }
+
+        /// <summary>
+        /// When true, an inserted tab becomes spaces.
+        /// </summary>
+        public bool AutoConvertTabsToSpaces { get; set; }
+
+        #endregion
+
+        #region Language
+
+        /// <summary>
+        /// Reverts to plain text (no language).
+        /// </summary>
+        public void ResetLanguage()
+        {
+            Language = null;
+        }
+
+        void ISemanticParseDataTarget.NotifySemanticParseComplete(SemanticParserServiceRequest request)
+        {
+            if (request != null)
+            {
+                SemanticParseData = request.SemanticParseData;
+            }
+        }
+
+        #endregion
+
+        #region Files
+
+        /// <summary>
+        /// Reads the file into the document and sets Filename; Modified is false afterwards.
+        /// </summary>
+        public void LoadFile(string path, Encoding encoding)
+        {
+            string text;
+            using (StreamReader reader = new StreamReader(path, encoding ?? Encoding.UTF8, true))
+            {
+                text = reader.ReadToEnd();
+            }
+            ReplaceText(0, m_text.Length, text, DocumentModificationType.Default, DocumentModificationOptions.None, false, true);
+            UndoRedo.Clear();
+            Filename = path;
+            Modified = false;
+        }
+
+        /// <summary>
+        /// Writes the text with the encoding; the line terminator enum is mapped by its name
+        /// (Newline, CarriageReturn, CarriageReturnNewline).
+        /// </summary>
+        public void SaveFile(string path, Encoding encoding, Enum lineTerminator)
+        {
+            string text = m_text.Replace("\n", LineTerminatorText(lineTerminator));
+            File.WriteAllText(path, text, encoding ?? Encoding.UTF8);
+            Filename = path;
+            Modified = false;
+        }
+
+        /// <summary>
+        /// The characters of a line terminator enum value, by name; CR LF for other values.
+        /// </summary>
+        internal static string LineTerminatorText(Enum lineTerminator)
+        {
+            switch (lineTerminator == null ? "" : lineTerminator.ToString())
+            {
+                case "Newline":
+                    return "\n";
+                case "CarriageReturn":
+                    return "\r";
+                default:
+                    return "\r\n";
+            }
+        }
+
+        #endregion
+
+        #region Text access and edits
+
+        /// <summary>
+        /// Appends at the end of the document; false when read-only.
+        /// </summary>
+        public bool AppendText(string text, DocumentModificationOptions options)
+        {
+            return ReplaceText(m_text.Length, 0, text, DocumentModificationType.Default, options, true, false);
+        }
+
+        /// <summary>
+        /// Inserts text at an offset as an undoable edit; false when read-only or out of range.
+        /// </summary>
+        public bool InsertText(DocumentModificationType type, int offset, string text, DocumentModificationOptions options)
+        {
+            return ReplaceText(offset, 0, text, type, options, true, false);
+        }
+
+        /// <summary>
+        /// The text of a range.
+        /// </summary>
+        public string GetSubstring(TextRange range)
+        {
+            return GetSubstring(range.FirstOffset, range.LastOffset - range.FirstOffset);
+        }
+
+        /// <summary>
+        /// The text from offset with the given length (clamped to the document).
+        /// </summary>
+        public string GetSubstring(int offset, int length)
+        {
+            int start = Clamp(offset);
+            int end = Clamp(offset + Math.Max(0, length));
+            return m_text.Substring(start, end - start);
+        }
+
+        /// <summary>
+        /// A token reader positioned at the offset; never null.
+        /// </summary>
+        public TextStream GetTextStream(int offset)
+        {
+            return new TextStream(this, offset);
+        }
+
+        /// <summary>
+        /// The text of a token.
+        /// </summary>
+        public string GetTokenText(IToken token)
+        {
+            return token == null ? "" : GetSubstring(token.StartOffset, token.EndOffset - token.StartOffset);
+        }
+
+        /// <summary>
+        /// Offset to (line, character); an offset outside the document gives an empty position.
+        /// </summary>
+        public DocumentPosition OffsetToPosition(int offset)
+        {
+            if (offset < 0 || offset > m_text.Length)
+            {
+                return DocumentPosition.Empty;
+            }
+            int line = Lines.IndexOf(offset);
+            return new DocumentPosition(line, offset - LineStart(line));
+        }
+
+        /// <summary>
+        /// (line, character) to offset, clamped to the document and the line.
+        /// </summary>
+        public int PositionToOffset(DocumentPosition position)
+        {
+            int line = Math.Max(0, Math.Min(position.Line, Lines.Count - 1));
+            int start = LineStart(line);
+            return start + Math.Max(0, Math.Min(position.Character, LineEnd(line) - start));
+        }
+
+        /// <summary>
+        /// Replaces length characters at offset with text. All edits go through here.
+        /// </summary>
+        internal bool ReplaceText(int offset, int length, string text, DocumentModificationType type, DocumentModificationOptions options, bool recordUndo, bool ignoreReadOnly)
+        {
+            if ((ReadOnly && !ignoreReadOnly) || offset < 0 || offset > m_text.Length)
+            {
+                return false;
+            }
+            length = Math.Max(0, Math.Min(length, m_text.Length - offset));
+            string inserted = NormalizeLineBreaks(text ?? "");
+            string removed = m_text.Substring(offset, length);
+            if (length == 0 && inserted.Length == 0)
+            {
+                return true;
+            }
+
+            int firstLine = Lines.IndexOf(offset);
+            int removedBreaks = CountBreaks(removed);
+            int insertedBreaks = CountBreaks(inserted);
+
+            m_text = m_text.Substring(0, offset) + inserted + m_text.Substring(offset + length);
+            m_linesValid = false;
+
+            if (recordUndo)
+            {
+                UndoRedo.Record(offset, removed, inserted, type);
+            }
+            LineIndicators.AdjustForEdit(firstLine, removedBreaks, insertedBreaks);
+            Outlining.AdjustForEdit(offset, length, inserted.Length);
+            Modified = true;
+            TextChanged?.Invoke(this, new DocumentModificationEventArgs(offset, removed, inserted, type, options));
+            return true;
+        }
+
+        #endregion
+
+        #region Line helpers
+
+        internal int LineStart(int line)
+        {
+            EnsureLines();
+            return m_lineStarts[Math.Max(0, Math.Min(line, m_lineStarts.Length - 1))];
+        }
+
+        internal int LineEnd(int line)
+        {
+            EnsureLines();
+            line = Math.Max(0, Math.Min(line, m_lineStarts.Length - 1));
+            return line + 1 < m_lineStarts.Length ? m_lineStarts[line + 1] - 1 : m_text.Length;
+        }
+
+        internal int LineCount
+        {
+            get
+            {
+                EnsureLines();
+                return m_lineStarts.Length;
+            }
+        }
+
+        internal int LineIndexOf(int offset)
+        {
+            EnsureLines();
+            offset = Clamp(offset);
+            int index = Array.BinarySearch(m_lineStarts, offset);
+            return index >= 0 ? index : ~index - 1;
+        }
+
+        internal int Clamp(int offset)
+        {
+            return Math.Max(0, Math.Min(offset, m_text.Length));
+        }
+
+        private void EnsureLines()
+        {
+            if (m_linesValid)
+            {
+                return;
+            }
+            List<int> starts = new List<int> { 0 };
+            for (int i = 0; i < m_text.Length; i++)
+            {
+                if (m_text[i] == '\n')
+                {
+                    starts.Add(i + 1);
+                }
+            }
+            m_lineStarts = starts.ToArray();
+            m_linesValid = true;
+        }
+
+        private static int CountBreaks(string s)
+        {
+            int count = 0;
+            foreach (char c in s)
+            {
+                if (c == '\n')
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+
+        internal static string NormalizeLineBreaks(string s)
+        {
+            return s.IndexOf('\r') < 0 ? s : s.Replace("\r\n", "\n").Replace('\r', '\n');
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// Data of one text change.
+    /// </summary>
+    public class DocumentModificationEventArgs : EventArgs
+    {
+        public DocumentModificationEventArgs(int offset, string removedText, string insertedText, DocumentModificationType type, DocumentModificationOptions options)
+        {
+            Offset = offset;
+            RemovedText = removedText;
+            InsertedText = insertedText;
+            Type = type;
+            Options = options;
+        }
+
+        public int Offset { get; }
+        public string RemovedText { get; }
+        public string InsertedText { get; }
+        public DocumentModificationType Type { get; }
+        public DocumentModificationOptions Options { get; }
+    }
+
+    #region Lines and positions
+
+    /// <summary>
+    /// The lines of a document (always at least one).
+    /// </summary>
+    public class DocumentLineCollection : IEnumerable
+    {
+        private readonly Document m_document;
+
+        internal DocumentLineCollection(Document document)
+        {
+            m_document = document;
+        }
+
+        /// <summary>
+        /// Number of lines (at least 1).
+        /// </summary>
+        public int Count
+        {
+            get { return m_document.LineCount; }
+        }
+
+        /// <summary>
+        /// The line at a 0-based index, or null outside the range.
+        /// </summary>
+        public DocumentLine this[int index]
+        {
+            get
+            {
+                if (index < 0 || index >= Count)
+                {
+                    return null;
+                }
+                return new DocumentLine(m_document, index, m_document.LineStart(index), m_document.LineEnd(index));
+            }
+        }
+
+        /// <summary>
+        /// 0-based index of the line that contains the offset.
+        /// </summary>
+        public int IndexOf(int offset)
+        {
+            return m_document.LineIndexOf(offset);
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                yield return this[i];
+            }
+        }
+    }
+
+    /// <summary>
+    /// One line of a document (a snapshot of its offsets).
+    /// </summary>
+    public class DocumentLine
+    {
+        private readonly Document m_document;
+
+        internal DocumentLine(Document document, int index, int startOffset, int endOffset)
+        {
+            m_document = document;
+            Index = index;
+            StartOffset = startOffset;
+            EndOffset = endOffset;
+        }
+
+        /// <summary>0-based line index.</summary>
+        public int Index { get; }
+
+        /// <summary>Offset of the first character.</summary>
+        public int StartOffset { get; }
+
+        /// <summary>Offset of the end of the text (before the line break).</summary>
+        public int EndOffset { get; }
+
+        /// <summary>Length without the line break.</summary>
+        public int Length
+        {
+            get { return EndOffset - StartOffset; }
+        }
+
+        /// <summary>The offsets of the line's text.</summary>
+        public TextRange TextRange
+        {
+            get { return new TextRange(StartOffset, EndOffset); }
+        }
+
+        /// <summary>The line's text without the line break.</summary>
+        public string Text
+        {
+            get { return m_document.GetSubstring(StartOffset, Length); }
+        }
+    }
+
+    /// <summary>
+    /// A (line, character) position in a document.
+    /// </summary>
+    public struct DocumentPosition
+    {
+        /// <summary>The invalid position.</summary>
+        public static readonly DocumentPosition Empty = new DocumentPosition(-1, -1);
+
+        public DocumentPosition(int line, int character)
+        {
+            Line = line;
+            Character = character;
+        }
+
+        /// <summary>0-based line.</summary>
+        public int Line { get; }
+
+        /// <summary>0-based character in the line.</summary>
+        public int Character { get; }
+
+        /// <summary>True for an invalid position.</summary>
+        public bool IsEmpty
+        {
+            get { return Line < 0 || Character < 0; }
+        }
+
+        public override string ToString()
+        {
+            return "(" + Line + "," + Character + ")";
+        }
+    }
+
+    /// <summary>
+    /// A (line, character) position in a view.
+    /// </summary>
+    public struct EditPosition
+    {
+        public EditPosition(int line, int character)
+        {
+            Line = line;
+            Character = character;
+        }
+
+        /// <summary>0-based line.</summary>
+        public int Line { get; }
+
+        /// <summary>0-based character.</summary>
+        public int Character { get; }
+
+        private static int Compare(EditPosition a, EditPosition b)
+        {
+            return a.Line != b.Line ? a.Line.CompareTo(b.Line) : a.Character.CompareTo(b.Character);
+        }
+
+        public static bool operator >(EditPosition a, EditPosition b)
+        {
+            return Compare(a, b) > 0;
+        }
+
+        public static bool operator <(EditPosition a, EditPosition b)
+        {
+            return Compare(a, b) < 0;
+        }
+
+        public static bool operator >=(EditPosition a, EditPosition b)
+        {
+            return Compare(a, b) >= 0;
+        }
+
+        public static bool operator <=(EditPosition a, EditPosition b)
+        {
+            return Compare(a, b) <= 0;
+        }
+
+        public static bool operator ==(EditPosition a, EditPosition b)
+        {
+            return Compare(a, b) == 0;
+        }
+
+        public static bool operator !=(EditPosition a, EditPosition b)
+        {
+            return Compare(a, b) != 0;
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is EditPosition && Compare(this, (EditPosition)obj) == 0;
+        }
+
+        public override int GetHashCode()
+        {
+            return (Line * 397) ^ Character;
+        }
+
+        public override string ToString()
+        {
+            return "(" + Line + "," + Character + ")";
+        }
+    }
+
+    /// <summary>
+    /// A range of offsets; Start may lie after End.
+    /// </summary>
+    public struct TextRange
+    {
+        public TextRange(int startOffset, int endOffset)
+        {
+            StartOffset = startOffset;
+            EndOffset = endOffset;
+        }
+
+        public TextRange(int offset)
+            : this(offset, offset)
+        {
+        }
+
+        public int StartOffset { get; }
+        public int EndOffset { get; }
+
+        /// <summary>The lower end.</summary>
+        public int FirstOffset
+        {
+            get { return Math.Min(StartOffset, EndOffset); }
+        }
+
+        /// <summary>The upper end.</summary>
+        public int LastOffset
+        {
+            get { return Math.Max(StartOffset, EndOffset); }
+        }
+
+        public int Length
+        {
+            get { return LastOffset - FirstOffset; }
+        }
+
+        public bool Contains(int offset)
+        {
+            return offset >= FirstOffset && offset < LastOffset;
+        }
+
+        public override string ToString()
+        {
+            return "[" + StartOffset + "-" + EndOffset + "]";
+        }
+    }
+
+    #endregion
+
+    #region Tokens
+
+    /// <summary>
+    /// A lexer token.
+    /// </summary>
+    public interface IToken
+    {
+        /// <summary>Token key set by the lexer, e.g. "Whitespace".</summary>
+        string Key { get; }
+        /// <summary>Numeric token ID of the lexer.</summary>
+        int ID { get; }
+        int StartOffset { get; }
+        /// <summary>Offset just past the token.</summary>
+        int EndOffset { get; }
+    }
+
+    /// <summary>
+    /// A plain token (used by the default scanner and open to languages).
+    /// </summary>
+    public class Token : IToken
+    {
+        public Token(string key, int id, int startOffset, int endOffset)
+        {
+            Key = key;
+            ID = id;
+            StartOffset = startOffset;
+            EndOffset = endOffset;
+        }
+
+        public string Key { get; }
+        public int ID { get; }
+        public int StartOffset { get; }
+        public int EndOffset { get; }
+    }
+
+    /// <summary>
+    /// Token access of a document; the language scans, plain text uses character classes.
+    /// </summary>
+    public class TokenCollection
+    {
+        private readonly Document m_document;
+
+        internal TokenCollection(Document document)
+        {
+            m_document = document;
+        }
+
+        /// <summary>
+        /// The token that contains the offset (the last one at the end), or null for empty text.
+        /// </summary>
+        public IToken GetTokenAtOffset(int offset)
+        {
+            if (m_document.Length == 0)
+            {
+                return null;
+            }
+            offset = Math.Max(0, Math.Min(offset, m_document.Length - 1));
+            SyntaxLanguage language = m_document.Language;
+            return language != null ? language.GetTokenAtOffset(m_document, offset) : SyntaxLanguage.ScanToken(m_document.Text, offset);
+        }
+    }
+
+    /// <summary>
+    /// Reads tokens from a position.
+    /// </summary>
+    public class TextStream
+    {
+        private readonly Document m_document;
+
+        internal TextStream(Document document, int offset)
+        {
+            m_document = document;
+            Offset = document.Clamp(offset);
+        }
+
+        /// <summary>The current offset.</summary>
+        public int Offset { get; private set; }
+
+        /// <summary>The token at the current offset, or null.</summary>
+        public IToken Token
+        {
+            get { return m_document.Tokens.GetTokenAtOffset(Offset); }
+        }
+
+        /// <summary>Moves to the start of the current token.</summary>
+        public void GoToCurrentTokenStart()
+        {
+            IToken token = Token;
+            if (token != null)
+            {
+                Offset = token.StartOffset;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Base of a language. The stand-in scans plain tokens; derived languages may scan their own.
+    /// </summary>
+    public class SyntaxLanguage
+    {
+        public SyntaxLanguage()
+            : this("PlainText")
+        {
+        }
+
+        public SyntaxLanguage(string key)
+        {
+            Key = key;
+        }
+
+        /// <summary>The language key.</summary>
+        public string Key { get; set; }
+
+        /// <summary>The line-comment token used by CommentLines/UncommentLines, or null.</summary>
+        public virtual string LineCommentDelimiter { get; set; }
+
+        /// <summary>
+        /// The token that contains the offset (offset is inside the text).
+        /// </summary>
+        public virtual IToken GetTokenAtOffset(Document document, int offset)
+        {
+            return ScanToken(document.Text, offset);
+        }
+
+        /// <summary>
+        /// Fills document.Outlining.RootNode with the language's folding nodes; called after each
+        /// change while Outlining.Mode is Automatic.
+        /// </summary>
+        public virtual void UpdateOutlining(Document document)
+        {
+        }
+
+        /// <summary>
+        /// Parses the document; the result becomes Document.SemanticParseData (null: nothing).
+        /// Called after each change while SemanticParsingEnabled is on.
+        /// </summary>
+        public virtual object SemanticParse(Document document)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Word completion at the caret (IntelliPromptCompleteWordCommand): the language fills
+        /// syntaxEditor.IntelliPrompt.MemberList.Items and calls its CompleteWord.
+        /// </summary>
+        public virtual void IntelliPromptCompleteWord(SyntaxEditor syntaxEditor)
+        {
+        }
+
+        /// <summary>
+        /// Parameter info at the caret (ShowIntelliPromptParameterInfoCommand).
+        /// </summary>
+        public virtual void IntelliPromptParameterInfo(SyntaxEditor syntaxEditor)
+        {
+        }
+
+        /// <summary>
+        /// Quick info for the offset the mouse rests on: the language calls
+        /// syntaxEditor.IntelliPrompt.QuickInfo.Show when it has a text.
+        /// </summary>
+        public virtual void IntelliPromptQuickInfo(SyntaxEditor syntaxEditor, int offset)
+        {
+        }
+
+        /// <summary>
+        /// Character-class scan: "Whitespace", "LineTerminator", "Identifier" or "Punctuation".
+        /// </summary>
+        internal static IToken ScanToken(string text, int offset)
+        {
+            int kind = CharKind(text[offset]);
+            if (kind == 3 || kind == 2)
+            {
+                return new Token(kind == 3 ? "LineTerminator" : "Punctuation", 0, offset, offset + 1);
+            }
+            int start = offset;
+            int end = offset + 1;
+            while (start > 0 && CharKind(text[start - 1]) == kind)
+            {
+                start--;
+            }
+            while (end < text.Length && CharKind(text[end]) == kind)
+            {
+                end++;
+            }
+            return new Token(kind == 0 ? "Whitespace" : "Identifier", 0, start, end);
+        }
+
+        /// <summary>0 blank, 1 word, 2 other, 3 line break.</summary>
+        internal static int CharKind(char c)
+        {
+            if (c == '\n')
+            {
+                return 3;
+            }
+            if (c == ' ' || c == '\t')
+            {
+                return 0;
+            }
+            return char.IsLetterOrDigit(c) || c == '_' ? 1 : 2;
+        }
+    }
+
+    #endregion
+
+    #region Undo
+
+    /// <summary>
+    /// The undo history of a document: one step per edit.
+    /// </summary>
+    public class UndoRedo
+    {
+        private sealed class Step
+        {
+            public int Offset;
+            public string Removed;
+            public string Inserted;
+        }
+
+        private readonly Document m_document;
+        private readonly Stack<Step> m_undo = new Stack<Step>();
+        private readonly Stack<Step> m_redo = new Stack<Step>();
+
+        internal UndoRedo(Document document)
+        {
+            m_document = document;
+        }
+
+        public bool CanUndo
+        {
+            get { return m_undo.Count > 0; }
+        }
+
+        public bool CanRedo
+        {
+            get { return m_redo.Count > 0; }
+        }
+
+        /// <summary>Undoes one step.</summary>
+        public void Undo()
+        {
+            if (m_undo.Count > 0 && !m_document.ReadOnly)
+            {
+                Step step = m_undo.Pop();
+                m_document.ReplaceText(step.Offset, step.Inserted.Length, step.Removed, DocumentModificationType.Undo, DocumentModificationOptions.None, false, false);
+                m_redo.Push(step);
+            }
+        }
+
+        /// <summary>Redoes one step.</summary>
+        public void Redo()
+        {
+            if (m_redo.Count > 0 && !m_document.ReadOnly)
+            {
+                Step step = m_redo.Pop();
+                m_document.ReplaceText(step.Offset, step.Removed.Length, step.Inserted, DocumentModificationType.Redo, DocumentModificationOptions.None, false, false);
+                m_undo.Push(step);
+            }
+        }
+
+        /// <summary>Empties both stacks.</summary>
+        public void Clear()
+        {
+            m_undo.Clear();
+            m_redo.Clear();
+        }
+
+        internal void Record(int offset, string removed, string inserted, DocumentModificationType type)
+        {
+            m_undo.Push(new Step { Offset = offset, Removed = removed, Inserted = inserted });
+            m_redo.Clear();
+        }
+    }
+
+    #endregion
+
+    #region Outlining
+
+    /// <summary>
+    /// The folding state of a document.
+    /// </summary>
+    public class OutliningManager
+    {
+        internal OutliningManager(Document document)
+        {
+            RootNode = new OutliningNode(0, int.MaxValue);
+        }
+
+        /// <summary>The folding mode.</summary>
+        public OutliningMode Mode { get; set; }
+
+        /// <summary>The root of the folding tree (covers the whole document).</summary>
+        public OutliningNode RootNode { get; }
+
+        internal void AdjustForEdit(int offset, int removedLength, int insertedLength)
+        {
+            RootNode.AdjustForEdit(offset, removedLength, insertedLength);
+        }
+    }
+
+    /// <summary>
+    /// A foldable range.
+    /// </summary>
+    public class OutliningNode : IEnumerable
+    {
+        private readonly List<OutliningNode> m_children = new List<OutliningNode>();
+
+        public OutliningNode(int startOffset, int endOffset)
+        {
+            StartOffset = startOffset;
+            EndOffset = endOffset;
+            Expanded = true;
+        }
+
+        public int StartOffset { get; private set; }
+        public int EndOffset { get; private set; }
+        public bool Expanded { get; set; }
+        public OutliningNode ParentNode { get; private set; }
+
+        public int Count
+        {
+            get { return m_children.Count; }
+        }
+
+        public OutliningNode this[int index]
+        {
+            get { return m_children[index]; }
+        }
+
+        /// <summary>Adds a child node.</summary>
+        public void Add(OutliningNode node)
+        {
+            if (node != null)
+            {
+                node.ParentNode = this;
+                m_children.Add(node);
+            }
+        }
+
+        /// <summary>Removes all child nodes.</summary>
+        public void Clear()
+        {
+            m_children.Clear();
+        }
+
+        /// <summary>Collapses all descendants.</summary>
+        public void CollapseDescendants()
+        {
+            SetDescendants(false);
+        }
+
+        /// <summary>Expands all descendants.</summary>
+        public void ExpandDescendants()
+        {
+            SetDescendants(true);
+        }
+
+        /// <summary>Toggles collapsed or expanded.</summary>
+        public void ToggleExpansion()
+        {
+            Expanded = !Expanded;
+        }
+
+        /// <summary>
+        /// The innermost descendant that contains the offset, or null.
+        /// </summary>
+        public OutliningNode FindNodeRecursive(int offset)
+        {
+            foreach (OutliningNode child in m_children)
+            {
+                if (offset >= child.StartOffset && offset <= child.EndOffset)
+                {
+                    return child.FindNodeRecursive(offset) ?? child;
+                }
+            }
+            return null;
+        }
+
+        public IEnumerator GetEnumerator()
+        {
+            return m_children.GetEnumerator();
+        }
+
+        private void SetDescendants(bool expanded)
+        {
+            foreach (OutliningNode child in m_children)
+            {
+                child.Expanded = expanded;
+                child.SetDescendants(expanded);
+            }
+        }
+
+        internal void AdjustForEdit(int offset, int removedLength, int insertedLength)
+        {
+            StartOffset = Shift(StartOffset, offset, removedLength, insertedLength);
+            if (EndOffset != int.MaxValue)
+            {
+                EndOffset = Shift(EndOffset, offset, removedLength, insertedLength);
+            }
+            foreach (OutliningNode child in m_children)
+            {
+                child.AdjustForEdit(offset, removedLength, insertedLength);
+            }
+        }
+
+        internal static int Shift(int position, int offset, int removedLength, int insertedLength)
+        {
+            if (position >= offset + removedLength)
+            {
+                return position - removedLength + insertedLength;
+            }
+            return position > offset ? offset : position;
+        }
+    }
+
+    #endregion
+}
