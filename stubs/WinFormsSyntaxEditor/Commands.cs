@@ -503,21 +503,23 @@ namespace ActiproSoftware.SyntaxEditor.Commands
         }
     }
 
-    /// <summary>Completes the word at the caret (needs a language's member list; nothing to do in plain text).</summary>
+    /// <summary>Completes the word at the caret through the document's language.</summary>
     public class IntelliPromptCompleteWordCommand : EditCommand
     {
         public override void Execute(EditCommandContext context)
         {
-            // Nothing to do here.
+            SyntaxEditor editor = context.SyntaxEditor;
+            editor?.Document?.Language?.IntelliPromptCompleteWord(editor);
         }
     }
 
-    /// <summary>Shows the parameter tip (needs a language; nothing to do in plain text).</summary>
+    /// <summary>Shows the parameter tip through the document's language.</summary>
     public class ShowIntelliPromptParameterInfoCommand : EditCommand
     {
         public override void Execute(EditCommandContext context)
         {
-            // Nothing to do here.
+            SyntaxEditor editor = context.SyntaxEditor;
+            editor?.Document?.Language?.IntelliPromptParameterInfo(editor);
         }
     }
 

@@ -172,7 +172,17 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>
         /// The current language, or null for plain text.
         /// </summary>
-        public SyntaxLanguage Language { get; set; }
+        public SyntaxLanguage Language
+        {
+            get { return m_language; }
+            set
+            {
+                m_language = value;
+                UpdateLanguageServices();
+            }
+        }
+
+        private SyntaxLanguage m_language;
 
         /// <summary>
         /// Per-document data kept by the language.
@@ -187,7 +197,17 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>
         /// Background semantic parsing on or off.
         /// </summary>
-        public bool SemanticParsingEnabled { get; set; }
+        public bool SemanticParsingEnabled
+        {
+            get { return m_semanticParsingEnabled; }
+            set
+            {
+                m_semanticParsingEnabled = value;
+                UpdateLanguageServices();
+            }
+        }
+
+        private bool m_semanticParsingEnabled;
 
         /// <summary>
         /// Marks changed lines; switching it off clears the marks.
@@ -223,6 +243,27 @@ namespace ActiproSoftware.SyntaxEditor
         public void ResetLanguage()
         {
             Language = null;
+        }
+
+        /// <summary>
+        /// Lets the language fold and parse the text again: outlining while the mode is
+        /// Automatic, a semantic parse (through the parser service) while it is enabled.
+        /// </summary>
+        internal void UpdateLanguageServices()
+        {
+            SyntaxLanguage language = m_language;
+            if (language == null)
+            {
+                return;
+            }
+            if (Outlining.Mode == OutliningMode.Automatic)
+            {
+                language.UpdateOutlining(this);
+            }
+            if (m_semanticParsingEnabled)
+            {
+                SemanticParserService.Parse(new SemanticParserServiceRequest(GetHashCode().ToString(), this, () => language.SemanticParse(this)));
+            }
         }
 
         void ISemanticParseDataTarget.NotifySemanticParseComplete(SemanticParserServiceRequest request)
@@ -389,6 +430,7 @@ namespace ActiproSoftware.SyntaxEditor
             LineIndicators.AdjustForEdit(firstLine, removedBreaks, insertedBreaks);
             Outlining.AdjustForEdit(offset, length, inserted.Length);
             Modified = true;
+            UpdateLanguageServices();
             TextChanged?.Invoke(this, new DocumentModificationEventArgs(offset, removed, inserted, type, options));
             return true;
         }
@@ -1020,13 +1062,28 @@ namespace ActiproSoftware.SyntaxEditor
     /// </summary>
     public class OutliningManager
     {
+        private readonly Document m_document;
+        private OutliningMode m_mode;
+
         internal OutliningManager(Document document)
         {
+            m_document = document;
             RootNode = new OutliningNode(0, int.MaxValue);
         }
 
-        /// <summary>The folding mode.</summary>
-        public OutliningMode Mode { get; set; }
+        /// <summary>The folding mode; switching to Automatic lets the language fold the text.</summary>
+        public OutliningMode Mode
+        {
+            get { return m_mode; }
+            set
+            {
+                m_mode = value;
+                if (value == OutliningMode.Automatic)
+                {
+                    m_document.UpdateLanguageServices();
+                }
+            }
+        }
 
         /// <summary>The root of the folding tree (covers the whole document).</summary>
         public OutliningNode RootNode { get; }
