@@ -140,9 +140,12 @@ namespace TabbedSyntaxEditor
             {
                 parent.Controls.Add(m_poTabbedSyntaxEditor);
             }
-            else
+            // The handle is created here, so that events from other threads can be sent to the
+            // control's thread even while the host window is hidden.
+            IntPtr hWnd = m_poTabbedSyntaxEditor.Handle;
+            if (parent == null)
             {
-                Win32.SetParent(m_poTabbedSyntaxEditor.Handle, hParentWindow);
+                Win32.SetParent(hWnd, hParentWindow);
             }
             m_poTabbedSyntaxEditor.Show();
         }
