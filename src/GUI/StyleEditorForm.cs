@@ -177,17 +177,7 @@ namespace TabbedSyntaxEditor.GUI {
         /// Initializes a new instance of the WpfStyleEditorForm class.
         /// </summary>
         public WpfStyleEditorForm(ActiproSoftware.Windows.Controls.SyntaxEditor.SyntaxEditor syntaxEditor)
-            : base(PythonStyles(), () => syntaxEditor.InvalidateVisual()) {
-        }
-
-        private static IEnumerable<ILanguageHighlightStyle> PythonStyles() {
-            LangAddOn.Python.LanguagePython language = new LangAddOn.Python.LanguagePython();
-            Languages.ToLanguagesKeys keys = new Languages.ToLanguagesKeys();
-            foreach (string key in new[] { keys.DefaultStyle, keys.VBSKeywordStyle, keys.VBSCommentStyle, keys.VBSStringStyle, keys.VBSNumberStyle }) {
-                ILanguageHighlightStyle style = language.GetLanguageHighlight(key);
-                if (style != null)
-                    yield return style;
-            }
+            : base(new LangAddOn.Python.LanguagePython().HighlightingStyles, () => syntaxEditor.InvalidateVisual()) {
         }
     }
 }

@@ -104,9 +104,9 @@ namespace LangAddOn.Language
     /// <summary>
     /// The highlighting styles of a language, found by key regardless of case.
     /// </summary>
-    public class LanguageHighlightStyles : List<LanguageHighlightStyle>
+    public class LanguageHighlightStyles : List<ILanguageHighlightStyle>
     {
-        public LanguageHighlightStyle this[string key]
+        public ILanguageHighlightStyle this[string key]
         {
             get { return Find(s => string.Equals(s.Key, key, StringComparison.OrdinalIgnoreCase)); }
         }

@@ -40,11 +40,18 @@ namespace LangAddOn.Python {
             }
         }
 
+        /// <summary>
+        /// Sets the fore colour of the ambient style of the key's classification type; null for a
+        /// key that has none.
+        /// </summary>
         public override Lang.ILanguageHighlightStyle AddLanguageHighlight(string Key, Color foreColor)
         {
-
-            throw new NotImplementedException();
-
+            Lang.ILanguageHighlightStyle style = GetLanguageHighlight(Key);
+            if (style != null)
+            {
+                style.ForeColor = foreColor;
+            }
+            return style;
         }
 
         public override Lang.ILanguageHighlightStyle AddLanguageHighlight(Lang.LanguageHighlightStyle highlightingStyle)
@@ -124,25 +131,31 @@ namespace LangAddOn.Python {
         {
             get
             {
-
-                throw new NotImplementedException();
-
+                return GetLanguageHighlight("DefaultStyle");
             }
         }
 
+        /// <summary>
+        /// The styles of the keys that have a classification type; setting them applies their
+        /// fore colours.
+        /// </summary>
         public override LanguageHighlightStyles HighlightingStyles
         {
             get
             {
-
-                throw new NotImplementedException();
-
+                LanguageHighlightStyles styles = new LanguageHighlightStyles();
+                foreach (string key in new[] { "DefaultStyle", "KeywordStyle", "CommentStyle", "StringStyle", "NumberStyle" })
+                {
+                    styles.Add(GetLanguageHighlight(key));
+                }
+                return styles;
             }
             set
             {
-
-                throw new NotImplementedException();
-
+                foreach (ILanguageHighlightStyle style in value)
+                {
+                    AddLanguageHighlight(style.Key, style.ForeColor);
+                }
             }
         }
 
@@ -174,11 +187,12 @@ namespace LangAddOn.Python {
 
         }
 
+        /// <summary>
+        /// Python code completion does not use type libraries.
+        /// </summary>
         public override bool SetTypeLibsForIntelliSense(string[] TlbPathOrRegKeyArr)
         {
-
-            throw new NotImplementedException();
-
+            return false;
         }
 
         public override bool IsKnownFunctionParamIdentifierType(ActiproSoftware.SyntaxEditor.SyntaxEditor syntaxEditor, string funcName, int nParamIndex, out TokenDefinition tokenDefinition)
