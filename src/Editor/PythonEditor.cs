@@ -490,8 +490,8 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
             if (File.Exists(sgFileName) && encoding != eEncoding.PER_FILE)
             {
                 Encoding loadEncoding = ToSyntaxEditor.GetEncodingForEnum(encoding);
-                syntaxeditor.Document.LoadFile(sgFileName);
-                m_FileEncoding = eEncoding.UTF8;
+                syntaxeditor.Document.LoadFile(sgFileName, loadEncoding);
+                m_FileEncoding = encoding;
                 editorManager.RaiseOnDocumentStateChanged(true);
                 editorManager.ActivateFileModificationWatch(syntaxeditor.Document.FileName);
             }

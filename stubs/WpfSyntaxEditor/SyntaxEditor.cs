@@ -290,6 +290,9 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor
         /// <summary>Loads the text of a file and takes its name.</summary>
         void LoadFile(string path);
 
+        /// <summary>Loads the text of a file in an encoding and takes its name.</summary>
+        void LoadFile(string path, Encoding encoding);
+
         /// <summary>
         /// Saves the text with an encoding. The line terminator is any enum whose value is named
         /// Newline, CarriageReturn or CarriageReturnNewline; other values keep the line ends as

@@ -164,7 +164,12 @@ namespace ActiproSoftware.Windows.Controls.SyntaxEditor.Implementation
 
         public void LoadFile(string path)
         {
-            snapshot = new TextSnapshot(File.ReadAllText(path));
+            LoadFile(path, Encoding.UTF8);
+        }
+
+        public void LoadFile(string path, Encoding encoding)
+        {
+            snapshot = new TextSnapshot(File.ReadAllText(path, encoding));
             undoHistory.Clear();
             FileName = path;
             IsModified = false;
