@@ -183,27 +183,10 @@ namespace ActiproSoftware.SyntaxEditor
         public FindReplaceResultSet Find(FindReplaceOptions options)
         {
             FindReplaceResultSet set = new FindReplaceResultSet();
-            if (options == null || string.IsNullOrEmpty(options.FindText))
-            {
-                return set;
-            }
-            string text = m_view.Editor.Document.Text;
             TextSelectionRange selection = m_view.Selection;
-            int rangeStart = 0;
-            int rangeEnd = text.Length;
-            if (options.SearchInSelection && selection.Length > 0)
-            {
-                rangeStart = selection.StartOffset;
-                rangeEnd = selection.EndOffset;
-            }
-            List<Match> matches = new List<Match>();
-            foreach (Match m in options.CreateRegex().Matches(text.Substring(0, rangeEnd)))
-            {
-                if (m.Index >= rangeStart && m.Length > 0)
-                {
-                    matches.Add(m);
-                }
-            }
+            int rangeStart;
+            int rangeEnd;
+            List<Match> matches = Matches(options, out rangeStart, out rangeEnd);
             if (matches.Count == 0)
             {
                 return set;
@@ -239,6 +222,99 @@ namespace ActiproSoftware.SyntaxEditor
                 }
             }
             return set;
+        }
+
+        /// <summary>
+        /// All matches in the search range, without moving the selection.
+        /// </summary>
+        public FindReplaceResultSet FindAll(FindReplaceOptions options)
+        {
+            FindReplaceResultSet set = new FindReplaceResultSet();
+            int rangeStart;
+            int rangeEnd;
+            foreach (Match m in Matches(options, out rangeStart, out rangeEnd))
+            {
+                set.Add(new FindReplaceResult(m.Index, m.Index + m.Length));
+            }
+            return set;
+        }
+
+        /// <summary>
+        /// Replaces the selected match (in a selection: the first match in it), then finds the next one.
+        /// </summary>
+        public FindReplaceResultSet Replace(FindReplaceOptions options)
+        {
+            TextSelectionRange selection = m_view.Selection;
+            int rangeStart;
+            int rangeEnd;
+            Match match = Matches(options, out rangeStart, out rangeEnd).Find(m => options.SearchInSelection || (m.Index == selection.StartOffset && m.Length == selection.Length));
+            if (match != null)
+            {
+                ReplaceMatch(match, options);
+            }
+            return Find(options);
+        }
+
+        /// <summary>
+        /// Replaces every match in the search range, one undo step each; returns how many were replaced.
+        /// </summary>
+        public int ReplaceAll(FindReplaceOptions options)
+        {
+            int rangeStart;
+            int rangeEnd;
+            List<Match> matches = Matches(options, out rangeStart, out rangeEnd);
+            int count = 0;
+            // Last match first, so the offsets of the others stay valid.
+            for (int i = matches.Count - 1; i >= 0; i--)
+            {
+                if (ReplaceMatch(matches[i], options))
+                {
+                    count++;
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// The non-empty matches in the search range (the selection when SearchInSelection), in text order.
+        /// </summary>
+        private List<Match> Matches(FindReplaceOptions options, out int rangeStart, out int rangeEnd)
+        {
+            List<Match> matches = new List<Match>();
+            string text = m_view.Editor.Document.Text;
+            TextSelectionRange selection = m_view.Selection;
+            rangeStart = 0;
+            rangeEnd = text.Length;
+            if (options == null || string.IsNullOrEmpty(options.FindText))
+            {
+                return matches;
+            }
+            if (options.SearchInSelection && selection.Length > 0)
+            {
+                rangeStart = selection.StartOffset;
+                rangeEnd = selection.EndOffset;
+            }
+            foreach (Match m in options.CreateRegex().Matches(text.Substring(0, rangeEnd)))
+            {
+                if (m.Index >= rangeStart && m.Length > 0)
+                {
+                    matches.Add(m);
+                }
+            }
+            return matches;
+        }
+
+        /// <summary>
+        /// Replaces one match with ReplaceText (with $1 and the like expanded for regular expressions).
+        /// </summary>
+        private bool ReplaceMatch(Match match, FindReplaceOptions options)
+        {
+            string replacement = options.ReplaceText ?? "";
+            if (options.SearchType == FindReplaceSearchType.RegularExpression)
+            {
+                replacement = match.Result(replacement);
+            }
+            return m_view.Editor.Document.ReplaceText(match.Index, match.Length, replacement, DocumentModificationType.Default, DocumentModificationOptions.None, true, false);
         }
     }
 
