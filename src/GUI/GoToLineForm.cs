@@ -110,11 +110,11 @@ namespace TabbedSyntaxEditor.GUI {
         private void okButton_Click(object sender, EventArgs e) {
             int line;
             if (!Int32.TryParse(lineNumberTextBox.Text.Trim(), NumberStyles.Integer, CultureInfo.CurrentCulture, out line)) {
-                MessageBox.Show(this, Resource.GoToLineForm_InvalidNumber_Message, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                DialogMessage.Show(this, syntaxEditor.GetMainForm(), Resource.GoToLineForm_InvalidNumber_Message, this.Text, MessageBoxIcon.Exclamation);
                 return;
             }
             if (line < 1 || line > syntaxEditor.LineCount) {
-                MessageBox.Show(this, String.Format(CultureInfo.CurrentCulture, Resource.GoToLineForm_InvalidLineNumber_Message, syntaxEditor.LineCount), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                DialogMessage.Show(this, syntaxEditor.GetMainForm(), String.Format(CultureInfo.CurrentCulture, Resource.GoToLineForm_InvalidLineNumber_Message, syntaxEditor.LineCount), this.Text, MessageBoxIcon.Exclamation);
                 return;
             }
             syntaxEditor.GotoLine(line);
