@@ -13,6 +13,10 @@ namespace TabbedSyntaxEditor.Editor
     public class EditorContextMenu : IEditorContextMenu
     {
         private readonly List<EditorContextMenuItem> m_Items = new List<EditorContextMenuItem>();
+        /// <summary>
+        /// The menu last shown.
+        /// </summary>
+        private ContextMenuStrip m_Menu;
 
         /// <summary>
         /// Raised with the item the user clicked.
@@ -82,6 +86,7 @@ namespace TabbedSyntaxEditor.Editor
                 menu.Items.Add(menuItem);
             }
             menu.Show(control, location);
+            m_Menu = menu;
             return menu;
         }
 
