@@ -391,6 +391,11 @@ namespace TabbedSyntaxEditor.Editor
             editorManager.SyntaxEditor_ResolveFunctionArgumentType(FunctionName, ArgIndex, out oTokenDef);
         }
 
+        public string SyntaxEditor_OnGetToolTipTextForToken(LangAddOn.Language.TokenContext forToken, bool bCoursorHoversSelection)
+        {
+            return editorManager.SyntaxEditor_OnGetToolTipTextForToken(this, forToken, bCoursorHoversSelection);
+        }
+
         public string GetHelpString(string parentIterfaceName, string implementingIterfaceName, string Name, LangAddOn.Interfaces.eItemType itemType)
         {
             string strHelp = "Anfrage für HelpString für " + parentIterfaceName + "." + implementingIterfaceName + "." + Name;

@@ -35,7 +35,7 @@ namespace LangAddOn.Interfaces
 
     /// <summary>
     /// What a language add-on asks of the editor it is loaded in: the indent mode and the host's
-    /// answers on identifier types.
+    /// answers on identifier types and tooltips.
     /// </summary>
     public interface ILanguageSettingsInterface
     {
@@ -44,5 +44,7 @@ namespace LangAddOn.Interfaces
         void SyntaxEditor_ResolveIdentifierType(string sgObjIdent, out LangAddOn.Language.TokenDefinition oTokenDef);
 
         void SyntaxEditor_ResolveFunctionArgumentType(string FunctionName, int ArgIndex, out LangAddOn.Language.TokenDefinition oTokenDef);
+
+        string SyntaxEditor_OnGetToolTipTextForToken(LangAddOn.Language.TokenContext forToken, bool bCoursorHoversSelection);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using ActiproSoftware.SyntaxEditor;
 
 namespace LangAddOn.VBSAddOn.Ast
@@ -76,6 +77,70 @@ namespace LangAddOn.VBSAddOn.Ast
         public override string DisplayText
         {
             get { return Text; }
+        }
+    }
+
+    /// <summary>
+    /// A Sub, Function, Property or Class. The ranges cover whole lines without the last line
+    /// break; a member without its End statement ends with the last statement before the place
+    /// where it was closed, and its EndRange is empty there.
+    /// </summary>
+    public class VBSMember : AstNode
+    {
+        public VBSMember(VBSNodeType nodeType, Identifier name, IList<Identifier> parameters)
+            : base(nodeType, name.TextRange)
+        {
+            Name = name;
+            Parameters = parameters;
+        }
+
+        /// <summary>
+        /// The name with its range; its text is empty when the header names none.
+        /// </summary>
+        public Identifier Name { get; private set; }
+
+        /// <summary>
+        /// The parameter names with their ranges (none for a Class).
+        /// </summary>
+        public IList<Identifier> Parameters { get; private set; }
+
+        /// <summary>
+        /// The lines of the header statement (continued lines included).
+        /// </summary>
+        public TextRange HeaderRange { get; set; }
+
+        /// <summary>
+        /// The lines between the header and the End statement; empty when there are none.
+        /// </summary>
+        public TextRange BodyRange { get; set; }
+
+        /// <summary>
+        /// The line of the End statement.
+        /// </summary>
+        public TextRange EndRange { get; set; }
+
+        public override string DisplayText
+        {
+            get { return Name.Text; }
+        }
+    }
+
+    /// <summary>
+    /// One declared variable or constant; its range is that of its name.
+    /// </summary>
+    public class VBSDeclaration : AstNode
+    {
+        public VBSDeclaration(VBSNodeType nodeType, Identifier name)
+            : base(nodeType, name.TextRange)
+        {
+            Name = name;
+        }
+
+        public Identifier Name { get; private set; }
+
+        public override string DisplayText
+        {
+            get { return Name.Text; }
         }
     }
 

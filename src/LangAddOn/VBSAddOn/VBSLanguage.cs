@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using ActiproSoftware.SyntaxEditor;
+using LangAddOn.Interfaces;
+using LangAddOn.Language;
+using ComTypes = System.Runtime.InteropServices.ComTypes;
+
+namespace LangAddOn.VBSAddOn
+{
+    /// <summary>
+    /// A VBScript language: its highlighting styles, keyword lists and type-library members, and
+    /// the VBSSyntaxLanguage it installs in an editor. The host is asked through the editor
+    /// (ILanguageSettingsInterface).
+    /// </summary>
+    public class VBSLanguage : LangAddOn.Language.Language
+    {
+        public const string CONST_LANGKEY_SUD = "VBS-SUD";
+
+        private LanguageHighlightStyles m_HighlightingStyles = new LanguageHighlightStyles();
+        private SortedSet<string> m_TypeLibMembers = new SortedSet<string>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, string> m_TypeLibTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// typeLibFilePath, when given, is loaded for IntelliSense; the default coclass is not
+        /// used by this language.
+        /// </summary>
+        public VBSLanguage(string key, string typeLibFilePath, string defaultCoClass)
+            : base(key)
+        {
+            AddLanguageHighlight("DefaultStyle", Color.Black);
+            AddLanguageHighlight("KeywordStyle", Color.Blue);
+            AddLanguageHighlight("CommentStyle", Color.Green);
+            AddLanguageHighlight("StringStyle", Color.Maroon);
+            AddLanguageHighlight("NumberStyle", Color.Purple);
+            if (!string.IsNullOrEmpty(typeLibFilePath))
+            {
+                SetTypeLibsForIntelliSense(new[] { typeLibFilePath });
+            }
+        }
+
+        public override bool LexicalParsingNecessary
+        {
+            get { return true; }
+        }
+
+        public override bool SemanticParsingNecessary
+        {
+            get { return true; }
+        }
+
+        /// <summary>
+        /// The type and member names of the loaded type libraries, for word completion.
+        /// </summary>
+        public IEnumerable<string> TypeLibMembers
+        {
+            get { return m_TypeLibMembers; }
+        }
+
+        #region Highlighting styles
+        /// <summary>
+        /// Adds the style, or returns the one already there under the key unchanged.
+        /// </summary>
+        public override ILanguageHighlightStyle AddLanguageHighlight(string Key, Color foreColor)
+        {
+            return AddLanguageHighlight(new LanguageHighlightStyle(Key, foreColor));
+        }
+
+        public override ILanguageHighlightStyle AddLanguageHighlight(LanguageHighlightStyle highlightingStyle)
+        {
+            LanguageHighlightStyle style = m_HighlightingStyles[highlightingStyle.Key];
+            if (style == null)
+            {
+                style = highlightingStyle;
+                m_HighlightingStyles.Add(style);
+            }
+            return style;
+        }
+
+        public override ILanguageHighlightStyle GetLanguageHighlight(string Key)
+        {
+            return m_HighlightingStyles[Key];
+        }
+
+        public override ILanguageHighlightStyle DefaultHighlightingStyle
+        {
+            get { return m_HighlightingStyles["DefaultStyle"]; }
+        }
+
+        public override LanguageHighlightStyles HighlightingStyles
+        {
+            get { return m_HighlightingStyles; }
+            set { m_HighlightingStyles = value ?? new LanguageHighlightStyles(); }
+        }
+        #endregion
+
+        #region Host questions
+        public override string GetToolTipTextForToken(SyntaxEditor syntaxEditor, TokenContext forToken, bool bCoursorHoversSelection)
+        {
+            ILanguageSettingsInterface settings = syntaxEditor as ILanguageSettingsInterface;
+            return settings == null || forToken == null ? null : settings.SyntaxEditor_OnGetToolTipTextForToken(forToken, bCoursorHoversSelection);
+        }
+
+        /// <summary>
+        /// Known when a loaded type library has a type named like the ProgID's last part.
+        /// </summary>
+        public override bool IsKnownComObject(string sgProgId, out TokenDefinition rootTokenDefinition)
+        {
+            string typeLibPath;
+            string typeName = sgProgId == null ? "" : sgProgId.Substring(sgProgId.LastIndexOf('.') + 1);
+            rootTokenDefinition = m_TypeLibTypes.TryGetValue(typeName, out typeLibPath)
+                ? new TokenDefinition { VarType = eVarVTType.VT_DISPATCH, TypeLibRef = typeLibPath, ProgId = sgProgId }
+                : null;
+            return rootTokenDefinition != null;
+        }
+
+        public override bool IsKnownIdentifierType(SyntaxEditor syntaxEditor, string sgObjIdent, out TokenDefinition oTokenDef)
+        {
+            oTokenDef = null;
+            ILanguageSettingsInterface settings = syntaxEditor as ILanguageSettingsInterface;
+            if (AskHostForIdentifierTypeAllowed && settings != null)
+            {
+                settings.SyntaxEditor_ResolveIdentifierType(sgObjIdent, out oTokenDef);
+            }
+            return oTokenDef != null;
+        }
+
+        public override bool IsKnownFunctionParamIdentifierType(SyntaxEditor syntaxEditor, string funcName, int nParamIndex, out TokenDefinition tokenDefinition)
+        {
+            tokenDefinition = null;
+            ILanguageSettingsInterface settings = syntaxEditor as ILanguageSettingsInterface;
+            if (AskHostForIdentifierTypeAllowed && settings != null)
+            {
+                settings.SyntaxEditor_ResolveFunctionArgumentType(funcName, nParamIndex, out tokenDefinition);
+            }
+            return tokenDefinition != null;
+        }
+        #endregion
+
+        /// <summary>
+        /// Gives the editor's document this language and switches lexing and semantic parsing on.
+        /// </summary>
+        public override void LoadLangAddOnInEditor(SyntaxEditor syntaxEditor)
+        {
+            LangAddOn.SyntaxDocument.ToSyntaxEditorDoc document = syntaxEditor.Document as LangAddOn.SyntaxDocument.ToSyntaxEditorDoc;
+            if (document != null)
+            {
+                document.Language = new VBSSyntaxLanguage(this);
+                document.LexicalParsingEnabled = true;
+                document.SemanticParsingEnabled = true;
+            }
+        }
+
+        #region Type libraries
+        [DllImport("oleaut32.dll", CharSet = CharSet.Unicode, PreserveSig = true)]
+        private static extern int LoadTypeLibEx(string szFile, int regKind, out ComTypes.ITypeLib typeLib);
+
+        private const int REGKIND_NONE = 2;
+
+        /// <summary>
+        /// Replaces the IntelliSense members with those of the type libraries (file paths); false,
+        /// keeping the old ones, when one does not load or the system has no type-library loader.
+        /// </summary>
+        public override bool SetTypeLibsForIntelliSense(string[] TlbPathOrRegKeyArr)
+        {
+            SortedSet<string> members = new SortedSet<string>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, string> types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            try
+            {
+                foreach (string path in TlbPathOrRegKeyArr ?? new string[0])
+                {
+                    ComTypes.ITypeLib typeLib;
+                    if (LoadTypeLibEx(path, REGKIND_NONE, out typeLib) != 0 || typeLib == null)
+                    {
+                        return false;
+                    }
+                    ReadTypeLib(typeLib, path, members, types);
+                    Marshal.ReleaseComObject(typeLib);
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            m_TypeLibMembers = members;
+            m_TypeLibTypes = types;
+            return true;
+        }
+
+        private static void ReadTypeLib(ComTypes.ITypeLib typeLib, string path, SortedSet<string> members, Dictionary<string, string> types)
+        {
+            for (int i = 0; i < typeLib.GetTypeInfoCount(); i++)
+            {
+                ComTypes.ITypeInfo typeInfo;
+                typeLib.GetTypeInfo(i, out typeInfo);
+                string name = DocName(typeInfo, -1);
+                types[name] = path;
+                members.Add(name);
+                IntPtr pAttr;
+                typeInfo.GetTypeAttr(out pAttr);
+                ComTypes.TYPEATTR attr = (ComTypes.TYPEATTR)Marshal.PtrToStructure(pAttr, typeof(ComTypes.TYPEATTR));
+                typeInfo.ReleaseTypeAttr(pAttr);
+                for (int f = 0; f < attr.cFuncs; f++)
+                {
+                    IntPtr pDesc;
+                    typeInfo.GetFuncDesc(f, out pDesc);
+                    int memberId = ((ComTypes.FUNCDESC)Marshal.PtrToStructure(pDesc, typeof(ComTypes.FUNCDESC))).memid;
+                    typeInfo.ReleaseFuncDesc(pDesc);
+                    members.Add(DocName(typeInfo, memberId));
+                }
+                for (int v = 0; v < attr.cVars; v++)
+                {
+                    IntPtr pDesc;
+                    typeInfo.GetVarDesc(v, out pDesc);
+                    int memberId = ((ComTypes.VARDESC)Marshal.PtrToStructure(pDesc, typeof(ComTypes.VARDESC))).memid;
+                    typeInfo.ReleaseVarDesc(pDesc);
+                    members.Add(DocName(typeInfo, memberId));
+                }
+                Marshal.ReleaseComObject(typeInfo);
+            }
+        }
+
+        private static string DocName(ComTypes.ITypeInfo typeInfo, int memberId)
+        {
+            string name, docString, helpFile;
+            int helpContext;
+            typeInfo.GetDocumentation(memberId, out name, out docString, out helpContext, out helpFile);
+            return name;
+        }
+        #endregion
+    }
+}
