@@ -311,9 +311,11 @@ namespace TabbedSyntaxEditor {
 					#region Generic Child Nodes
 
 					// Generic child nodes
+					// Declarations go under the "Variables" group at the script level; local ones
+					// stay under their member.
 					case VBSNodeType.VariableDeclaration:
 					case VBSNodeType.ConstantDeclaration:
-						StartNode(false, node);
+						StartNodeSpecial(C_VARIABLES, false, node);
 						
 						if (compilationUnit != null && !compilationUnit.HasLanguageTransitions)
 							return; 
@@ -535,14 +537,14 @@ namespace TabbedSyntaxEditor {
 
 			// Functions
 			int functionIndex = 7;
-			// The group nodes are appended after the slot-based reuse state is reset. On a reused
-			// tree these Adds run again each pass, and the slot logic then works through the
-			// existing top-level entries from index 0.
+			// The group nodes are appended after the slot-based reuse state is reset, and the first
+			// top-level slot lies after them, so the walk does not write over the groups.
 			documentOutlineTreeView.Nodes.Add(C_FUNCTIONS, C_FUNCTIONS, functionIndex, functionIndex); 
 			
 			// Variables
 			int variableIndex =5;
 			documentOutlineTreeView.Nodes.Add(C_VARIABLES, C_VARIABLES, variableIndex, variableIndex); 
+			CurrentTreeNodeIndex = documentOutlineTreeView.Nodes.Count;
 		}
 
         private void ProcessErrors(ICompilationUnit compilationUnit)
