@@ -69,7 +69,7 @@ namespace LangAddOn.VBSAddOn
 
         public override ILanguageHighlightStyle AddLanguageHighlight(LanguageHighlightStyle highlightingStyle)
         {
-            LanguageHighlightStyle style = m_HighlightingStyles[highlightingStyle.Key];
+            ILanguageHighlightStyle style = m_HighlightingStyles[highlightingStyle.Key];
             if (style == null)
             {
                 style = highlightingStyle;
