@@ -8,7 +8,7 @@ namespace HostExample
 {
     /// <summary>
     /// A short host: shows the tabbed editor in a form, opens the file named on the command line
-    /// in a VBScript sheet and writes the editor's events to the console.
+    /// in a VBScript sheet with the VBScript language and writes the editor's events to the console.
     /// </summary>
     internal static class Program
     {
@@ -36,7 +36,9 @@ namespace HostExample
             };
             editor.OnContextItemClick += item => Console.WriteLine("menu: " + item.Caption);
 
+            string languageKey = editor.Languages.AddSUDVBSLanguage();
             IToSheet sheet = editor.Sheets.Add();
+            sheet.Document.LanguageKey = languageKey;
             if (args.Length > 0 && !sheet.Document.Load(args[0], eEncoding.UTF8))
             {
                 Console.Error.WriteLine("Could not load " + args[0]);

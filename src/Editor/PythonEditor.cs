@@ -398,7 +398,8 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
 
     public int CurrentLine()
     {
-        return (syntaxeditor.ActiveView.Selection.CaretPosition.DisplayLine);
+        // 1-based document line, as the VBScript editor gives it.
+        return (syntaxeditor.ActiveView.Selection.CaretPosition.Line + 1);
     }
 
     public void Deactivate()
@@ -523,7 +524,10 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
 
             PrintDialog printDialog = new PrintDialog();
 
-            if (!(printDialog.ShowDialog() == true))
+            // Without the dialog, or while the host suppresses dialogs, the default queue prints.
+            ToTabbedSyntaxEditor mainForm = editorManager.GetMainForm();
+            bool suppressDialogs = mainForm != null && mainForm.GetInterfaceManager() != null && mainForm.GetInterfaceManager().SuppressDialogs;
+            if (showDialog && !suppressDialogs && !(printDialog.ShowDialog() == true))
                 return false;
 
             // The page size is swapped to the printer's printable area only while the fixed
@@ -760,7 +764,9 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
         {
             // WPF keys are converted through their virtual-key codes, because the WinForms Keys
             // enum uses those same codes.
-            System.Windows.Forms.Keys key = (System.Windows.Forms.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key);
+            // The modifiers are added, as the VBScript editor sends them; Alt chords report their
+            // key as SystemKey.
+            System.Windows.Forms.Keys key = (System.Windows.Forms.Keys)System.Windows.Input.KeyInterop.VirtualKeyFromKey(e.Key == Key.System ? e.SystemKey : e.Key) | System.Windows.Forms.Control.ModifierKeys;
             e.Handled = editorManager.RaiseOnSpecialKeyDown(key);
         }
     }
