@@ -85,6 +85,21 @@ namespace TabbedSyntaxEditor.Tests
         }
 
         [Fact]
+        public void TheStyleEditorChangesAStyleColourOnOk()
+        {
+            string key = host.Languages.AddSUDVBSLanguage();
+            sheet.Document.LanguageKey = key;
+            using (StyleEditorForm form = new StyleEditorForm((VbsEditor)editor.MainControl))
+            {
+                Get<ListBox>(form, "styleListBox").SelectedItem = "KeywordStyle";
+                Get<ComboBox>(form, "colorComboBox").SelectedItem = "Purple";
+                Press(form, "okButton_Click");
+            }
+
+            Assert.Equal(Color.Purple.ToArgb(), host.Languages.GetLanguage(key).GetHighlightingStyle("KeywordStyle").ForeColor.ToArgb());
+        }
+
+        [Fact]
         public void TypeLibDialogPreselectsAndReturnsTheCheckedLibraries()
         {
             const string typeLibKey = @"TypeLib\{6F1D93A4-27C8-4B1E-9D0A-3E5B7C2F8A61}";

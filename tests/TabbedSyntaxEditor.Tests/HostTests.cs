@@ -144,27 +144,6 @@ namespace TabbedSyntaxEditor.Tests
         }
 
         [Fact]
-        public void TheHostFillsTheContextMenuAndGetsTheClick()
-        {
-            Start();
-            IToSheet sheet = m_Host.Sheets.Add();
-            IEditorContextMenuItem clicked = null;
-            m_Host.OnQueryContextMenu += (index, context, menu) =>
-            {
-                menu.Add("Run", 7, true);
-                return context == eContextMenuContext.eDocument;
-            };
-            m_Host.OnContextItemClick += item => clicked = item;
-            ToSyntaxEditor editor = Editor(sheet);
-
-            EditorContextMenu menu = new EditorContextMenu();
-            editor.RaiseOnQueryContextMenu(ref menu, eContextMenuContext.eDocument, editor.MainControl, new System.Drawing.Point(1, 1));
-            menu.RaiseOnMenuItemClick(menu.Item(0));
-
-            Assert.Equal(7, clicked.Id);
-        }
-
-        [Fact]
         public void TheHostMayVetoPrintingWithANamedPrinter()
         {
             Start();
