@@ -523,12 +523,15 @@ namespace ActiproSoftware.SyntaxEditor.Commands
         }
     }
 
-    /// <summary>Starts incremental search (not available in the stand-in yet).</summary>
+    /// <summary>
+    /// Starts incremental search: typed characters then select the next match, Backspace takes one
+    /// back, the command again goes to the next match, Escape, Enter or another command ends it.
+    /// </summary>
     public class IncrementalSearchCommand : EditCommand
     {
         public override void Execute(EditCommandContext context)
         {
-            // Nothing to do here.
+            context?.View?.IncrementalSearch();
         }
     }
 

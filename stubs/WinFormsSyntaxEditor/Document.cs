@@ -63,6 +63,8 @@ namespace ActiproSoftware.SyntaxEditor
         private string m_filename = "";
         private bool m_modified;
         private int m_tabSize = 4;
+        private bool m_lineModificationMarkingEnabled;
+        private readonly List<bool> m_lineMarks = new List<bool>();
 
         #endregion
 
@@ -92,6 +94,11 @@ namespace ActiproSoftware.SyntaxEditor
         /// Raised after every text change.
         /// </summary>
         public event EventHandler<DocumentModificationEventArgs> TextChanged;
+
+        /// <summary>
+        /// Raised when the shown lines change without a text change (folding, line marks cleared).
+        /// </summary>
+        internal event EventHandler ViewChanged;
 
         #endregion
 
@@ -212,7 +219,19 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>
         /// Marks changed lines; switching it off clears the marks.
         /// </summary>
-        public bool LineModificationMarkingEnabled { get; set; }
+        public bool LineModificationMarkingEnabled
+        {
+            get { return m_lineModificationMarkingEnabled; }
+            set
+            {
+                m_lineModificationMarkingEnabled = value;
+                if (!value && m_lineMarks.Count > 0)
+                {
+                    m_lineMarks.Clear();
+                    OnViewChanged();
+                }
+            }
+        }
 
         /// <summary>
         /// Result of the last semantic parse, or null.
@@ -290,6 +309,7 @@ namespace ActiproSoftware.SyntaxEditor
             }
             ReplaceText(0, m_text.Length, text, DocumentModificationType.Default, DocumentModificationOptions.None, false, true);
             UndoRedo.Clear();
+            m_lineMarks.Clear();
             Filename = path;
             Modified = false;
         }
@@ -427,6 +447,7 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 UndoRedo.Record(offset, removed, inserted, type);
             }
+            MarkLines(firstLine, removedBreaks, insertedBreaks);
             LineIndicators.AdjustForEdit(firstLine, removedBreaks, insertedBreaks);
             Outlining.AdjustForEdit(offset, length, inserted.Length);
             Modified = true;
@@ -438,6 +459,38 @@ namespace ActiproSoftware.SyntaxEditor
         #endregion
 
         #region Line helpers
+
+        /// <summary>
+        /// Marks the lines an edit touched while marking is on; the marks of later lines move with them.
+        /// </summary>
+        private void MarkLines(int firstLine, int removedBreaks, int insertedBreaks)
+        {
+            if (!m_lineModificationMarkingEnabled)
+            {
+                return;
+            }
+            int before = LineCount - insertedBreaks + removedBreaks;
+            while (m_lineMarks.Count < before)
+            {
+                m_lineMarks.Add(false);
+            }
+            m_lineMarks.RemoveRange(firstLine + 1, removedBreaks);
+            m_lineMarks.InsertRange(firstLine + 1, new bool[insertedBreaks]);
+            for (int i = firstLine; i <= firstLine + insertedBreaks; i++)
+            {
+                m_lineMarks[i] = true;
+            }
+        }
+
+        internal bool IsLineModified(int line)
+        {
+            return line >= 0 && line < m_lineMarks.Count && m_lineMarks[line];
+        }
+
+        internal void OnViewChanged()
+        {
+            ViewChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         internal int LineStart(int line)
         {
@@ -628,6 +681,12 @@ namespace ActiproSoftware.SyntaxEditor
         public string Text
         {
             get { return m_document.GetSubstring(StartOffset, Length); }
+        }
+
+        /// <summary>True when the line was changed while LineModificationMarkingEnabled was on.</summary>
+        public bool IsModified
+        {
+            get { return m_document.IsLineModified(Index); }
         }
     }
 
@@ -987,7 +1046,7 @@ namespace ActiproSoftware.SyntaxEditor
     #region Undo
 
     /// <summary>
-    /// The undo history of a document: one step per edit.
+    /// The undo history of a document: one step per edit, or per group of edits.
     /// </summary>
     public class UndoRedo
     {
@@ -999,8 +1058,10 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         private readonly Document m_document;
-        private readonly Stack<Step> m_undo = new Stack<Step>();
-        private readonly Stack<Step> m_redo = new Stack<Step>();
+        private readonly Stack<List<Step>> m_undo = new Stack<List<Step>>();
+        private readonly Stack<List<Step>> m_redo = new Stack<List<Step>>();
+        private int m_groupDepth;
+        private List<Step> m_group;
 
         internal UndoRedo(Document document)
         {
@@ -1022,9 +1083,12 @@ namespace ActiproSoftware.SyntaxEditor
         {
             if (m_undo.Count > 0 && !m_document.ReadOnly)
             {
-                Step step = m_undo.Pop();
-                m_document.ReplaceText(step.Offset, step.Inserted.Length, step.Removed, DocumentModificationType.Undo, DocumentModificationOptions.None, false, false);
-                m_redo.Push(step);
+                List<Step> steps = m_undo.Pop();
+                for (int i = steps.Count - 1; i >= 0; i--)
+                {
+                    m_document.ReplaceText(steps[i].Offset, steps[i].Inserted.Length, steps[i].Removed, DocumentModificationType.Undo, DocumentModificationOptions.None, false, false);
+                }
+                m_redo.Push(steps);
             }
         }
 
@@ -1033,9 +1097,12 @@ namespace ActiproSoftware.SyntaxEditor
         {
             if (m_redo.Count > 0 && !m_document.ReadOnly)
             {
-                Step step = m_redo.Pop();
-                m_document.ReplaceText(step.Offset, step.Removed.Length, step.Inserted, DocumentModificationType.Redo, DocumentModificationOptions.None, false, false);
-                m_undo.Push(step);
+                List<Step> steps = m_redo.Pop();
+                foreach (Step step in steps)
+                {
+                    m_document.ReplaceText(step.Offset, step.Removed.Length, step.Inserted, DocumentModificationType.Redo, DocumentModificationOptions.None, false, false);
+                }
+                m_undo.Push(steps);
             }
         }
 
@@ -1044,11 +1111,35 @@ namespace ActiproSoftware.SyntaxEditor
         {
             m_undo.Clear();
             m_redo.Clear();
+            m_group = null;
+        }
+
+        /// <summary>Starts a group: the edits up to the matching EndGroup undo as one step.</summary>
+        internal void BeginGroup()
+        {
+            if (m_groupDepth++ == 0)
+            {
+                m_group = null;
+            }
+        }
+
+        internal void EndGroup()
+        {
+            m_groupDepth = Math.Max(0, m_groupDepth - 1);
         }
 
         internal void Record(int offset, string removed, string inserted, DocumentModificationType type)
         {
-            m_undo.Push(new Step { Offset = offset, Removed = removed, Inserted = inserted });
+            Step step = new Step { Offset = offset, Removed = removed, Inserted = inserted };
+            if (m_groupDepth > 0 && m_group != null)
+            {
+                m_group.Add(step);
+            }
+            else
+            {
+                m_group = new List<Step> { step };
+                m_undo.Push(m_group);
+            }
             m_redo.Clear();
         }
     }
@@ -1069,9 +1160,10 @@ namespace ActiproSoftware.SyntaxEditor
         {
             m_document = document;
             RootNode = new OutliningNode(0, int.MaxValue);
+            RootNode.m_manager = this;
         }
 
-        /// <summary>The folding mode; switching to Automatic lets the language fold the text.</summary>
+        /// <summary>The folding mode; switching to Automatic lets the language fold the text. None shows all lines.</summary>
         public OutliningMode Mode
         {
             get { return m_mode; }
@@ -1082,6 +1174,7 @@ namespace ActiproSoftware.SyntaxEditor
                 {
                     m_document.UpdateLanguageServices();
                 }
+                m_document.OnViewChanged();
             }
         }
 
@@ -1092,26 +1185,102 @@ namespace ActiproSoftware.SyntaxEditor
         {
             RootNode.AdjustForEdit(offset, removedLength, insertedLength);
         }
+
+        internal void OnChanged()
+        {
+            m_document.OnViewChanged();
+        }
+
+        /// <summary>
+        /// The document lines shown, in order: a collapsed node shows its first line and hides the rest.
+        /// </summary>
+        internal List<int> VisibleLines()
+        {
+            int count = m_document.Lines.Count;
+            bool[] hidden = new bool[count];
+            if (m_mode != OutliningMode.None)
+            {
+                Hide(RootNode, hidden);
+            }
+            List<int> lines = new List<int>(count);
+            for (int i = 0; i < count; i++)
+            {
+                if (!hidden[i])
+                {
+                    lines.Add(i);
+                }
+            }
+            return lines;
+        }
+
+        /// <summary>Expands the collapsed nodes that hide the line of the offset.</summary>
+        internal void ExpandToShow(int offset)
+        {
+            ExpandToShow(RootNode, m_document.Lines.IndexOf(offset));
+        }
+
+        private void Hide(OutliningNode node, bool[] hidden)
+        {
+            foreach (OutliningNode child in node)
+            {
+                if (child.Expanded)
+                {
+                    Hide(child, hidden);
+                    continue;
+                }
+                int last = m_document.Lines.IndexOf(child.EndOffset);
+                for (int i = m_document.Lines.IndexOf(child.StartOffset) + 1; i <= last; i++)
+                {
+                    hidden[i] = true;
+                }
+            }
+        }
+
+        private void ExpandToShow(OutliningNode node, int line)
+        {
+            foreach (OutliningNode child in node)
+            {
+                if (line > m_document.Lines.IndexOf(child.StartOffset) && line <= m_document.Lines.IndexOf(child.EndOffset))
+                {
+                    child.Expanded = true;
+                    ExpandToShow(child, line);
+                }
+            }
+        }
     }
 
     /// <summary>
-    /// A foldable range.
+    /// A foldable range; a collapsed node shows only its first line.
     /// </summary>
     public class OutliningNode : IEnumerable
     {
         private readonly List<OutliningNode> m_children = new List<OutliningNode>();
+        private bool m_expanded = true;
+        internal OutliningManager m_manager;
 
         public OutliningNode(int startOffset, int endOffset)
         {
             StartOffset = startOffset;
             EndOffset = endOffset;
-            Expanded = true;
         }
 
         public int StartOffset { get; private set; }
         public int EndOffset { get; private set; }
-        public bool Expanded { get; set; }
         public OutliningNode ParentNode { get; private set; }
+
+        /// <summary>Expanded or collapsed; a change repaints the editors of the document.</summary>
+        public bool Expanded
+        {
+            get { return m_expanded; }
+            set
+            {
+                if (m_expanded != value)
+                {
+                    m_expanded = value;
+                    OnChanged();
+                }
+            }
+        }
 
         public int Count
         {
@@ -1130,6 +1299,7 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 node.ParentNode = this;
                 m_children.Add(node);
+                OnChanged();
             }
         }
 
@@ -1137,6 +1307,7 @@ namespace ActiproSoftware.SyntaxEditor
         public void Clear()
         {
             m_children.Clear();
+            OnChanged();
         }
 
         /// <summary>Collapses all descendants.</summary>
@@ -1197,6 +1368,16 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 child.AdjustForEdit(offset, removedLength, insertedLength);
             }
+        }
+
+        private void OnChanged()
+        {
+            OutliningNode root = this;
+            while (root.ParentNode != null)
+            {
+                root = root.ParentNode;
+            }
+            root.m_manager?.OnChanged();
         }
 
         internal static int Shift(int position, int offset, int removedLength, int insertedLength)

@@ -129,6 +129,39 @@ namespace ActiproSoftware.SyntaxEditor
             return rows;
         }
 
+        /// <summary>The pages PrintDocument prints, drawn into images (no printer needed).</summary>
+        internal List<Image> RenderPages()
+        {
+            PageImageController controller = new PageImageController();
+            PrintController printController = PrintDocument.PrintController;
+            PrintDocument.PrintController = controller;
+            try
+            {
+                PrintDocument.Print();
+            }
+            finally
+            {
+                PrintDocument.PrintController = printController;
+            }
+            return controller.Pages;
+        }
+
+        /// <summary>Gives each page a white image at 100 dots per inch (the print unit).</summary>
+        private sealed class PageImageController : PrintController
+        {
+            public readonly List<Image> Pages = new List<Image>();
+
+            public override Graphics OnStartPage(PrintDocument document, PrintPageEventArgs e)
+            {
+                Bitmap page = new Bitmap(Math.Max(1, e.PageBounds.Width), Math.Max(1, e.PageBounds.Height));
+                page.SetResolution(100, 100);
+                Pages.Add(page);
+                Graphics g = Graphics.FromImage(page);
+                g.Clear(Color.White);
+                return g;
+            }
+        }
+
         /// <summary>Prints the editor text page by page.</summary>
         private sealed class EditorPrintDocument : PrintDocument
         {

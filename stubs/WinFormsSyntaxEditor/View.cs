@@ -3,7 +3,10 @@
 // The view of an editor: caret, selection, scrolling and the edit actions the commands run.
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using ActiproSoftware.SyntaxEditor.Commands;
 
@@ -125,7 +128,7 @@ namespace ActiproSoftware.SyntaxEditor
     }
 
     /// <summary>
-    /// A view of the editor's document. Display lines are document lines (no wrapping or folding yet).
+    /// A view of the editor's document. Display lines are the document lines that folding leaves shown (no wrapping).
     /// </summary>
     public class EditorView
     {
@@ -133,6 +136,8 @@ namespace ActiproSoftware.SyntaxEditor
 
         private int m_firstVisibleLine;
         private int m_desiredCharacter = -1;
+        private string m_incrementalSearch;
+        private int m_incrementalSearchStart;
         private DocumentPosition m_lastCaretPosition = new DocumentPosition(0, 0);
 
         #endregion
@@ -194,10 +199,10 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>Top display line; setting it scrolls.</summary>
         public int FirstVisibleDisplayLineIndex
         {
-            get { return Math.Min(m_firstVisibleLine, Math.Max(0, Doc.Lines.Count - 1)); }
+            get { return Math.Min(m_firstVisibleLine, Math.Max(0, DisplayLineCount - 1)); }
             set
             {
-                int line = Math.Max(0, Math.Min(value, Doc.Lines.Count - 1));
+                int line = Math.Max(0, Math.Min(value, DisplayLineCount - 1));
                 if (line != m_firstVisibleLine)
                 {
                     m_firstVisibleLine = line;
@@ -212,9 +217,29 @@ namespace ActiproSoftware.SyntaxEditor
             get { return Math.Max(1, Editor.TextAreaHeight / Editor.LineHeight); }
         }
 
+        /// <summary>Number of display lines.</summary>
+        internal int DisplayLineCount
+        {
+            get { return Doc.Outlining.VisibleLines().Count; }
+        }
+
         #endregion
 
         #region Positions and scrolling
+
+        /// <summary>The display line of a document line; a hidden line gives the shown line above it.</summary>
+        internal int DisplayLineOf(int documentLine)
+        {
+            int index = Doc.Outlining.VisibleLines().BinarySearch(documentLine);
+            return index >= 0 ? index : Math.Max(0, ~index - 1);
+        }
+
+        /// <summary>The document line shown at a display line, or -1 past the end.</summary>
+        internal int DocumentLineAt(int displayLine)
+        {
+            List<int> lines = Doc.Outlining.VisibleLines();
+            return displayLine >= 0 && displayLine < lines.Count ? lines[displayLine] : -1;
+        }
 
         /// <summary>Offset to (line, character).</summary>
         public EditPosition OffsetToPosition(int offset)
@@ -235,14 +260,15 @@ namespace ActiproSoftware.SyntaxEditor
         public void GoToLine(int lineIndex, int linesAbove)
         {
             DocumentLine line = Doc.Lines[Math.Max(0, Math.Min(lineIndex, Doc.Lines.Count - 1))];
+            Doc.Outlining.ExpandToShow(line.StartOffset);
             Select(line.StartOffset, line.StartOffset, SelectionModes.ContinuousStream, false);
-            FirstVisibleDisplayLineIndex = line.Index - Math.Max(0, linesAbove);
+            FirstVisibleDisplayLineIndex = DisplayLineOf(line.Index) - Math.Max(0, linesAbove);
         }
 
         /// <summary>Scrolls so the offset is visible; center puts a hidden line in the middle.</summary>
         public void EnsureVisible(int offset, bool center)
         {
-            int line = Doc.Lines.IndexOf(offset);
+            int line = DisplayLineOf(Doc.Lines.IndexOf(offset));
             int count = VisibleDisplayLineCount;
             if (line < FirstVisibleDisplayLineIndex || line >= FirstVisibleDisplayLineIndex + count)
             {
@@ -299,7 +325,8 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         /// <summary>
-        /// Sets the selection, tells the editor when it changed and optionally scrolls to the caret.
+        /// Sets the selection, tells the editor when it changed and optionally scrolls to the caret
+        /// (unfolding the text around it).
         /// </summary>
         internal void Select(int anchor, int caret, SelectionModes mode, bool scroll)
         {
@@ -319,6 +346,7 @@ namespace ActiproSoftware.SyntaxEditor
             m_lastCaretPosition = now;
             if (scroll)
             {
+                Doc.Outlining.ExpandToShow(caret);
                 EnsureVisible(caret, false);
             }
             if (changed)
@@ -353,13 +381,27 @@ namespace ActiproSoftware.SyntaxEditor
         #region Replacing and commenting
 
         /// <summary>
-        /// Replaces the selection as an undoable edit; PreserveSelection keeps the new text selected.
+        /// Replaces the selection as one undoable edit; PreserveSelection keeps the new text selected.
+        /// A block selection loses its columns on each line and the text goes to its top left corner.
         /// </summary>
         public bool ReplaceSelectedText(DocumentModificationType type, string text, DocumentModificationOptions options)
         {
             int start = Selection.StartOffset;
+            int length = Selection.Length;
             text = Document.NormalizeLineBreaks(text ?? "");
-            if (!Doc.ReplaceText(start, Selection.Length, text, type, options, true, false))
+            if (Doc.ReadOnly)
+            {
+                return false;
+            }
+            Doc.UndoRedo.BeginGroup();
+            if (Selection.Mode == SelectionModes.Block)
+            {
+                start = RemoveBlock(type, options);
+                length = 0;
+            }
+            bool done = Doc.ReplaceText(start, length, text, type, options, true, false);
+            Doc.UndoRedo.EndGroup();
+            if (!done)
             {
                 return false;
             }
@@ -373,6 +415,22 @@ namespace ActiproSoftware.SyntaxEditor
                 Select(start + text.Length, start + text.Length, SelectionModes.ContinuousStream, scroll);
             }
             return true;
+        }
+
+        /// <summary>Removes the columns of the block selection line by line; returns the offset of its top left corner.</summary>
+        private int RemoveBlock(DocumentModificationType type, DocumentModificationOptions options)
+        {
+            DocumentPosition a = Doc.OffsetToPosition(Selection.StartOffset);
+            DocumentPosition b = Doc.OffsetToPosition(Selection.EndOffset);
+            int first = Math.Min(a.Character, b.Character);
+            int last = Math.Max(a.Character, b.Character);
+            for (int line = b.Line; line >= a.Line; line--)
+            {
+                DocumentLine l = Doc.Lines[line];
+                int s = Math.Min(first, l.Length);
+                Doc.ReplaceText(l.StartOffset + s, Math.Min(last, l.Length) - s, "", type, options, true, false);
+            }
+            return Doc.PositionToOffset(new DocumentPosition(a.Line, first));
         }
 
         /// <summary>Comments the selected lines with the language's line-comment token.</summary>
@@ -404,10 +462,12 @@ namespace ActiproSoftware.SyntaxEditor
             }
             int first, last;
             SelectedLines(out first, out last);
+            Doc.UndoRedo.BeginGroup();
             for (int line = last; line >= first; line--)
             {
                 Doc.ReplaceText(Doc.Lines[line].StartOffset, 0, prefix, DocumentModificationType.Default, DocumentModificationOptions.None, true, false);
             }
+            Doc.UndoRedo.EndGroup();
         }
 
         /// <summary>Removes the prefix (after leading blanks) from each selected line.</summary>
@@ -419,6 +479,7 @@ namespace ActiproSoftware.SyntaxEditor
             }
             int first, last;
             SelectedLines(out first, out last);
+            Doc.UndoRedo.BeginGroup();
             for (int line = last; line >= first; line--)
             {
                 DocumentLine l = Doc.Lines[line];
@@ -429,6 +490,7 @@ namespace ActiproSoftware.SyntaxEditor
                     Doc.ReplaceText(l.StartOffset + blanks, prefix.Length, "", DocumentModificationType.Default, DocumentModificationOptions.None, true, false);
                 }
             }
+            Doc.UndoRedo.EndGroup();
         }
 
         /// <summary>First and last line touched by the selection (a selection ending at column 0 excludes that line).</summary>
@@ -481,7 +543,8 @@ namespace ActiproSoftware.SyntaxEditor
                 m_desiredCharacter = p.Character;
             }
             int keep = m_desiredCharacter;
-            int target = Doc.PositionToOffset(new DocumentPosition(Math.Max(0, Math.Min(p.Line + lines, Doc.Lines.Count - 1)), keep));
+            int display = Math.Max(0, Math.Min(DisplayLineOf(p.Line) + lines, DisplayLineCount - 1));
+            int target = Doc.PositionToOffset(new DocumentPosition(DocumentLineAt(display), keep));
             MoveTo(target, extend, block);
             m_desiredCharacter = keep;
         }
@@ -540,13 +603,64 @@ namespace ActiproSoftware.SyntaxEditor
 
         internal void SelectToVisibleBottom()
         {
-            int line = Math.Min(Doc.Lines.Count - 1, FirstVisibleDisplayLineIndex + VisibleDisplayLineCount - 1);
+            int line = DocumentLineAt(Math.Min(DisplayLineCount - 1, FirstVisibleDisplayLineIndex + VisibleDisplayLineCount - 1));
             MoveTo(Doc.Lines[line].EndOffset, true);
         }
 
         internal void SelectAll()
         {
             Select(0, Doc.Length, SelectionModes.ContinuousStream, true);
+        }
+
+        /// <summary>True while incremental search takes the typed characters.</summary>
+        internal bool IncrementalSearchActive
+        {
+            get { return m_incrementalSearch != null; }
+        }
+
+        /// <summary>Starts incremental search at the selection, or goes on to the next match.</summary>
+        internal void IncrementalSearch()
+        {
+            if (m_incrementalSearch == null)
+            {
+                m_incrementalSearch = "";
+                m_incrementalSearchStart = Selection.StartOffset;
+                return;
+            }
+            FindIncremental(m_incrementalSearchStart + 1);
+        }
+
+        /// <summary>Adds a typed character to the search text ('\b' removes the last one) and selects the match.</summary>
+        internal void IncrementalSearch(char c)
+        {
+            string text = m_incrementalSearch;
+            m_incrementalSearch = c != '\b' ? text + c : text.Substring(0, Math.Max(0, text.Length - 1));
+            FindIncremental(m_incrementalSearchStart);
+        }
+
+        internal void EndIncrementalSearch()
+        {
+            m_incrementalSearch = null;
+        }
+
+        /// <summary>Selects the next match of the search text (ignoring case) from an offset, wrapping once.</summary>
+        private void FindIncremental(int from)
+        {
+            string text = Doc.Text;
+            if (m_incrementalSearch.Length == 0)
+            {
+                return;
+            }
+            int found = text.IndexOf(m_incrementalSearch, Math.Min(from, text.Length), StringComparison.OrdinalIgnoreCase);
+            if (found < 0)
+            {
+                found = text.IndexOf(m_incrementalSearch, StringComparison.OrdinalIgnoreCase);
+            }
+            if (found >= 0)
+            {
+                m_incrementalSearchStart = found;
+                Select(found, found + m_incrementalSearch.Length, SelectionModes.ContinuousStream, true);
+            }
         }
 
         internal void SelectWord()
@@ -708,6 +822,7 @@ namespace ActiproSoftware.SyntaxEditor
             {
                 return;
             }
+            Doc.UndoRedo.BeginGroup();
             for (int line = last; line >= first; line--)
             {
                 DocumentLine l = Doc.Lines[line];
@@ -729,6 +844,7 @@ namespace ActiproSoftware.SyntaxEditor
                     Doc.ReplaceText(l.StartOffset, remove, "", DocumentModificationType.Default, DocumentModificationOptions.None, true, false);
                 }
             }
+            Doc.UndoRedo.EndGroup();
         }
 
         internal void ChangeCasing(CharacterCasing casing)
@@ -912,12 +1028,12 @@ namespace ActiproSoftware.SyntaxEditor
     /// </summary>
     public class IntelliPromptManager
     {
-        internal IntelliPromptManager()
+        internal IntelliPromptManager(SyntaxEditor editor)
         {
             SmartTag = new IntelliPromptSmartTag();
-            MemberList = new IntelliPromptMemberList();
-            ParameterInfo = new IntelliPromptParameterInfo();
-            QuickInfo = new IntelliPromptQuickInfo();
+            MemberList = new IntelliPromptMemberList(editor);
+            ParameterInfo = new IntelliPromptParameterInfo(editor);
+            QuickInfo = new IntelliPromptQuickInfo(editor);
         }
 
         /// <summary>Pop-ups draw a shadow.</summary>
@@ -951,10 +1067,22 @@ namespace ActiproSoftware.SyntaxEditor
         public string Description { get; }
     }
 
-    /// <summary>The completion list.</summary>
+    /// <summary>
+    /// The completion list: a plain list under the word being completed. While it is shown, Up and Down
+    /// choose, Enter, Tab or a double-click insert the chosen item, Escape closes it.
+    /// </summary>
     public class IntelliPromptMemberList
     {
-        public bool Visible { get; internal set; }
+        private readonly SyntaxEditor m_editor;
+        private ListBox m_list;
+        private int m_offset;
+
+        internal IntelliPromptMemberList(SyntaxEditor editor)
+        {
+            m_editor = editor;
+        }
+
+        public bool Visible { get; private set; }
 
         /// <summary>The entries the list offers.</summary>
         public List<IntelliPromptMemberListItem> Items { get; } = new List<IntelliPromptMemberListItem>();
@@ -962,15 +1090,47 @@ namespace ActiproSoftware.SyntaxEditor
         /// <summary>Shows the list for the text range (offset, length) being completed.</summary>
         public void Show(int offset, int length)
         {
-            Visible = Items.Count > 0;
+            m_offset = offset;
+            if (Items.Count == 0)
+            {
+                Abort();
+                return;
+            }
+            if (m_list == null)
+            {
+                m_list = new ListBox { IntegralHeight = false, TabStop = false, Visible = false };
+                m_list.DoubleClick += (s, e) => Commit();
+                m_editor.Controls.Add(m_list);
+            }
+            m_list.BeginUpdate();
+            m_list.Items.Clear();
+            foreach (IntelliPromptMemberListItem item in Items)
+            {
+                m_list.Items.Add(item.Text);
+            }
+            m_list.EndUpdate();
+            Point location = m_editor.OffsetLocation(offset);
+            m_list.Bounds = new Rectangle(location.X, location.Y + m_editor.LineHeight, 220, Math.Min(8, Items.Count) * m_list.ItemHeight + 4);
+            m_list.Visible = true;
+            m_list.BringToFront();
+            Visible = true;
+            Follow();
         }
 
         /// <summary>
-        /// Replaces the range with the only item that starts with its text and returns true;
+        /// Replaces the range with the only item that starts with its text (ignoring case) and returns true;
         /// otherwise shows the list and returns false.
         /// </summary>
         public bool CompleteWord(int offset, int length)
         {
+            string typed = m_editor.Document.GetSubstring(offset, length);
+            List<IntelliPromptMemberListItem> matches = Items.FindAll(i => i.Text.StartsWith(typed, StringComparison.OrdinalIgnoreCase));
+            if (matches.Count == 1)
+            {
+                Abort();
+                Insert(offset, length, matches[0].Text);
+                return true;
+            }
             Show(offset, length);
             return false;
         }
@@ -979,38 +1139,159 @@ namespace ActiproSoftware.SyntaxEditor
         public void Abort()
         {
             Visible = false;
+            if (m_list != null)
+            {
+                m_list.Visible = false;
+            }
+        }
+
+        /// <summary>Handles a key while the list is shown; true when the list used it.</summary>
+        internal bool ProcessKey(Keys keyData)
+        {
+            switch (keyData)
+            {
+                case Keys.Up:
+                case Keys.Down:
+                    int index = m_list.SelectedIndex + (keyData == Keys.Up ? -1 : 1);
+                    m_list.SelectedIndex = Math.Max(0, Math.Min(index, m_list.Items.Count - 1));
+                    return true;
+                case Keys.Return:
+                case Keys.Tab:
+                    Commit();
+                    return true;
+                case Keys.Escape:
+                    Abort();
+                    return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// After a change: chooses the first item that starts with the typed word, or closes the list
+        /// when the caret left the word.
+        /// </summary>
+        internal void Follow()
+        {
+            int caret = m_editor.Caret.Offset;
+            string typed = caret < m_offset ? null : m_editor.Document.GetSubstring(m_offset, caret - m_offset);
+            if (typed == null || typed.Length > 0 && SyntaxLanguage.CharKind(typed[typed.Length - 1]) != 1)
+            {
+                Abort();
+                return;
+            }
+            m_list.SelectedIndex = Math.Max(0, Items.FindIndex(i => i.Text.StartsWith(typed, StringComparison.OrdinalIgnoreCase)));
+        }
+
+        private void Commit()
+        {
+            int index = m_list.SelectedIndex;
+            Abort();
+            if (index >= 0 && index < Items.Count)
+            {
+                Insert(m_offset, Math.Max(0, m_editor.Caret.Offset - m_offset), Items[index].Text);
+            }
+            m_editor.Focus();
+        }
+
+        private void Insert(int offset, int length, string text)
+        {
+            m_editor.SelectedView.Select(offset, offset + length, SelectionModes.ContinuousStream, false);
+            m_editor.SelectedView.InsertText(text, DocumentModificationType.Typing);
         }
     }
 
-    /// <summary>A tip with a text, shown at an offset.</summary>
+    /// <summary>
+    /// A tip shown under an offset. Links written as &lt;a href="..."&gt;text&lt;/a&gt; can be clicked
+    /// (SyntaxEditor.IntelliPromptTipLinkClick); &lt;br/&gt; breaks the line and other tags are dropped.
+    /// </summary>
     public class IntelliPromptTip
     {
-        public bool Visible { get; internal set; }
+        private readonly SyntaxEditor m_editor;
+        private LinkLabel m_label;
 
-        /// <summary>The tip text.</summary>
+        internal IntelliPromptTip(SyntaxEditor editor)
+        {
+            m_editor = editor;
+        }
+
+        public bool Visible { get; private set; }
+
+        /// <summary>The tip text as given to Show.</summary>
         public string Text { get; private set; }
 
-        /// <summary>Shows the tip at the offset.</summary>
+        /// <summary>Shows the tip at the offset (an empty text hides it).</summary>
         public void Show(int offset, string text)
         {
             Text = text;
-            Visible = !string.IsNullOrEmpty(text);
+            if (string.IsNullOrEmpty(text))
+            {
+                Hide();
+                return;
+            }
+            if (m_label == null)
+            {
+                m_label = new LinkLabel { AutoSize = true, MaximumSize = new Size(500, 0), BorderStyle = BorderStyle.FixedSingle,
+                    BackColor = SystemColors.Info, ForeColor = SystemColors.InfoText, Padding = new Padding(2), Visible = false };
+                m_label.LinkClicked += (s, e) => m_editor.RaiseIntelliPromptTipLinkClick(e.Link.LinkData as string);
+                m_editor.Controls.Add(m_label);
+            }
+            List<int[]> links = new List<int[]>();
+            List<string> hRefs = new List<string>();
+            StringBuilder plain = new StringBuilder();
+            int pos = 0;
+            string markup = Regex.Replace(text, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase);
+            foreach (Match m in Regex.Matches(markup, @"<a\s[^>]*href\s*=\s*[""']([^""']*)[""'][^>]*>(.*?)</a\s*>|<[^>]*>", RegexOptions.IgnoreCase | RegexOptions.Singleline))
+            {
+                plain.Append(WebUtility.HtmlDecode(markup.Substring(pos, m.Index - pos)));
+                if (m.Groups[1].Success)
+                {
+                    string linkText = WebUtility.HtmlDecode(Regex.Replace(m.Groups[2].Value, "<[^>]*>", ""));
+                    links.Add(new[] { plain.Length, linkText.Length });
+                    hRefs.Add(m.Groups[1].Value);
+                    plain.Append(linkText);
+                }
+                pos = m.Index + m.Length;
+            }
+            plain.Append(WebUtility.HtmlDecode(markup.Substring(pos)));
+            m_label.Text = plain.ToString();
+            m_label.Links.Clear();
+            for (int i = 0; i < links.Count; i++)
+            {
+                m_label.Links.Add(links[i][0], links[i][1], hRefs[i]);
+            }
+            Point location = m_editor.OffsetLocation(offset);
+            m_label.Location = new Point(location.X, location.Y + m_editor.LineHeight);
+            m_label.Visible = true;
+            m_label.BringToFront();
+            Visible = true;
         }
 
         public void Hide()
         {
             Visible = false;
+            if (m_label != null)
+            {
+                m_label.Visible = false;
+            }
         }
     }
 
     /// <summary>The parameter tip.</summary>
     public class IntelliPromptParameterInfo : IntelliPromptTip
     {
+        internal IntelliPromptParameterInfo(SyntaxEditor editor)
+            : base(editor)
+        {
+        }
     }
 
     /// <summary>The quick-info tip.</summary>
     public class IntelliPromptQuickInfo : IntelliPromptTip
     {
+        internal IntelliPromptQuickInfo(SyntaxEditor editor)
+            : base(editor)
+        {
+        }
     }
 
     #endregion
