@@ -163,7 +163,7 @@ namespace TabbedSyntaxEditor.Tests
         }
 
         [Fact]
-        public void WordCompletionOffersKeywordsListsAndIdentifiers()
+        public void WordCompletionCompletesAPrefixFromKeywordsListsAndIdentifiers()
         {
             using (Sheet sheet = new Sheet("Dim MyCounter\nMyCou"))
             {
@@ -180,6 +180,7 @@ namespace TabbedSyntaxEditor.Tests
                 Assert.Contains("ElseIf", items);
                 Assert.DoesNotContain("Secret", items);
                 Assert.DoesNotContain("MyCou", items);
+                Assert.Equal("Dim MyCounter\nMyCounter", sheet.Doc.Text);
             }
         }
 
