@@ -96,8 +96,9 @@ namespace TabbedSyntaxEditor
         }
 
         /// <summary>
-        /// Runs the runtime's native-image generator on the library's assemblies; false where the
-        /// runtime has none or it fails.
+        /// Runs the runtime's native-image generator on the library and the assemblies it brings
+        /// along (those outside the global assembly cache); false where the runtime has none or
+        /// it fails.
         /// </summary>
         public bool GenerativeNativeAssemblyImages()
         {
@@ -108,19 +109,34 @@ namespace TabbedSyntaxEditor
                 {
                     return false;
                 }
-                using (Process process = Process.Start(new ProcessStartInfo(ngen, "install \"" + typeof(ToTabbedSyntaxEditorInt).Assembly.Location + "\"")
+                Assembly library = typeof(ToTabbedSyntaxEditorInt).Assembly;
+                bool bOK = NativeImage(ngen, library);
+                foreach (AssemblyName name in library.GetReferencedAssemblies())
                 {
-                    UseShellExecute = false,
-                    CreateNoWindow = true,
-                }))
-                {
-                    process.WaitForExit();
-                    return process.ExitCode == 0;
+                    Assembly assembly = Assembly.Load(name);
+                    if (!assembly.GlobalAssemblyCache)
+                    {
+                        bOK &= NativeImage(ngen, assembly);
+                    }
                 }
+                return bOK;
             }
             catch (Exception)
             {
                 return false;
+            }
+        }
+
+        private static bool NativeImage(string ngen, Assembly assembly)
+        {
+            using (Process process = Process.Start(new ProcessStartInfo(ngen, "install \"" + assembly.Location + "\"")
+            {
+                UseShellExecute = false,
+                CreateNoWindow = true,
+            }))
+            {
+                process.WaitForExit();
+                return process.ExitCode == 0;
             }
         }
 
