@@ -60,12 +60,14 @@ namespace TabbedSyntaxEditor.Tests
                 Assert.Equal("VBS-SUD", languages.AddSUDVBSLanguage());
                 Assert.True(languages.AddFreeVBSLanguage("MyVBS", null, null));
                 Assert.False(languages.AddDIAdemVBSLanguage());
+                Assert.True(languages.AddPythonLanguage());
 
-                Assert.Equal(3, languages.Count);
-                Assert.Equal(new[] { sheet.Key, "VBS-SUD", "MyVBS" }, languages.GetLanguageList());
+                Assert.Equal(4, languages.Count);
+                Assert.Equal(new[] { sheet.Key, "VBS-SUD", "MyVBS", "PYTHON" }, languages.GetLanguageList());
                 Assert.Equal("MyVBS", languages.GetLanguage("myvbs").Key);
                 Assert.Null(languages.GetLanguage(""));
                 Assert.Null(languages.GetLanguage("Unknown"));
+                Assert.False(languages.GetLanguage("python").SetTypeLibsForIntelliSense(new[] { "lib.tlb" }));
             }
         }
 
