@@ -753,41 +753,6 @@ namespace ActiproSoftware.SyntaxEditor
         {
             return Compare(a, b) < 0;
         }
-
-        public static bool operator >=(EditPosition a, EditPosition b)
-        {
-            return Compare(a, b) >= 0;
-        }
-
-        public static bool operator <=(EditPosition a, EditPosition b)
-        {
-            return Compare(a, b) <= 0;
-        }
-
-        public static bool operator ==(EditPosition a, EditPosition b)
-        {
-            return Compare(a, b) == 0;
-        }
-
-        public static bool operator !=(EditPosition a, EditPosition b)
-        {
-            return Compare(a, b) != 0;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is EditPosition && Compare(this, (EditPosition)obj) == 0;
-        }
-
-        public override int GetHashCode()
-        {
-            return (Line * 397) ^ Character;
-        }
-
-        public override string ToString()
-        {
-            return "(" + Line + "," + Character + ")";
-        }
     }
 
     /// <summary>
