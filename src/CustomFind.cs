@@ -55,9 +55,12 @@ namespace TabbedSyntaxEditor
 
         bool displayMessages = true;
 
+        /// <summary>
+        /// Whether the message boxes are shown; while the host suppresses dialogs none is shown.
+        /// </summary>
         public bool DisplayMessages
         {
-            get { return displayMessages; }
+            get { return displayMessages && !editor.editorManager.HostSuppressesDialogs; }
             set { displayMessages = value; }
         }
 

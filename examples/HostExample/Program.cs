@@ -39,7 +39,7 @@ namespace HostExample
             string languageKey = editor.Languages.AddSUDVBSLanguage();
             IToSheet sheet = editor.Sheets.Add();
             sheet.Document.LanguageKey = languageKey;
-            if (args.Length > 0 && !sheet.Document.Load(args[0], eEncoding.UTF8))
+            if (args.Length > 0 && !sheet.Document.Load(System.IO.Path.GetFullPath(args[0]), eEncoding.UTF8))
             {
                 Console.Error.WriteLine("Could not load " + args[0]);
             }

@@ -15,8 +15,8 @@ public partial class PythonEditor
     private readonly List<CommandBinding> m_CommandBindings = new();
 
     /// <summary>
-    /// Binds find next (F3), find next and previous of the word at the caret (Ctrl+F3,
-    /// Ctrl+Shift+F3), next error (F4), the outlining keys (Ctrl+J, Ctrl+-, Ctrl++) and the
+    /// Binds find next (F3), find next and previous over the whole document with the current
+    /// find text (Ctrl+F3, Ctrl+Shift+F3), next error (F4), the outlining keys (Ctrl+J, Ctrl+-, Ctrl++) and the
     /// smart-info toggle (Ctrl+Shift+T). A new call replaces the bindings of the one before.
     /// </summary>
     public void ResetCommandLinks()

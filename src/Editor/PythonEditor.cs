@@ -26,7 +26,7 @@ namespace TabbedSyntaxEditor.Editor;
 public partial class PythonEditor : ILanguageEditor, IDisposable
 {
     private String languageKey = "";
-    private ToSyntaxEditor editorManager;
+    internal ToSyntaxEditor editorManager;
     private WpfSyntaxEditorSettings m_poSettings;
     private WpfLineIndicatorsManager m_lineIndicatorsManager;
     private WpfSelectionManager m_selectionManager;
@@ -96,14 +96,13 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
             try
             {
                 // Column values are character offsets within the caret's current line. A value is
-                // accepted only if it lands before the line's end offset, so the caret cannot be
-                // placed at the line terminator or past it. Any other value is silently ignored.
+                // accepted up to the line's end offset, not past it. Any other value is silently ignored.
                 TextPosition pos = syntaxeditor.ActiveView.Selection.CaretPosition;
                 ITextSnapshotLine line = syntaxeditor.Document.CurrentSnapshot.Lines[pos.Line];
                 if (line != null)
                 {
                     int lineStart = line.StartOffset;
-                    if ((value >= 0) && (((value + lineStart) < line.EndOffset)))
+                    if ((value >= 0) && (((value + lineStart) <= line.EndOffset)))
                         syntaxeditor.ActiveView.Selection.CaretOffset = (value + lineStart);
                 }
             }
@@ -131,14 +130,13 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
         {
             try
             {
-                // The current character column is kept while moving to the new line. If the target
-                // line is shorter, StartOffset + column can run into the following line.
+                // The current character column is kept while moving to the new line, at most its end.
                 int colIndex = syntaxeditor.ActiveView.Selection.CaretCharacterColumn;
                 if ((value >= 0) && (value < syntaxeditor.Document.CurrentSnapshot.Lines.Count))
                 {
                     ITextSnapshotLine line = syntaxeditor.Document.CurrentSnapshot.Lines[value];
                     if (line != null)
-                        syntaxeditor.ActiveView.Selection.CaretOffset = (line.StartOffset + colIndex);
+                        syntaxeditor.ActiveView.Selection.CaretOffset = (line.StartOffset + Math.Min(colIndex, line.EndOffset - line.StartOffset));
                 }
             }
             catch (Exception)
@@ -444,7 +442,7 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
     {
         if (syntaxeditor.Document.ParseData is not ActiproSoftware.Text.Parsing.LLParser.ILLParseData parseData)
             return -1;
-        return parseData.Errors.ElementAt(nIndex).PositionRange.StartPosition.Line;
+        return parseData.Errors.ElementAt(nIndex).PositionRange.StartPosition.Line + 1;
     }
 
     public IToSyntaxEditorSettings GetSettings()
@@ -496,6 +494,10 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
                 editorManager.RaiseOnDocumentStateChanged(true);
                 editorManager.ActivateFileModificationWatch(syntaxeditor.Document.FileName);
             }
+            else
+            {
+                return false;
+            }
         }
         catch
         {
@@ -518,9 +520,8 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
                 return false;
 
 
-            // The file name takes priority over the configured title. It is used whenever the
-            // document exists, even if the name is empty.
-            String documentTitle = syntaxeditor.Document?.FileName ?? settings.DocumentTitle;
+            // The file name, or for an unsaved document the name given for printing.
+            String documentTitle = string.IsNullOrEmpty(syntaxeditor.Document?.FileName) ? DefaultEmptyFileName : syntaxeditor.Document.FileName;
 
             PrintDialog printDialog = new PrintDialog();
 

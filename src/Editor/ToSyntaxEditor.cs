@@ -29,7 +29,8 @@ namespace TabbedSyntaxEditor.Editor
 
         /// <summary>
         /// Three states: null means not looked up yet. IsFileWriteProtected fills it only when the
-        /// file exists, and every Changed event clears it, so a new read-only flag is read again.
+        /// file exists; every Changed event and every newly watched file clear it, so a new read-only
+        /// flag is read again.
         /// </summary>
         private System.Nullable<bool> m_isWriteProtected = null;    // zeigt an, dass die Datei schreibgeschützt ist; wird bei Bedarf dynamisch gesucht
 
@@ -363,6 +364,7 @@ namespace TabbedSyntaxEditor.Editor
                 // The baseline is taken before watching starts, so the file's current state never
                 // counts as an outside change.
                 m_FileLastWriteTime = File.GetLastWriteTime(sgFileName);
+                m_isWriteProtected = null;
 
                 this.FileWatcher = new FileSystemWatcher();
                 // Directory as Path plus file name as Filter watches exactly this one file. For
@@ -592,6 +594,18 @@ namespace TabbedSyntaxEditor.Editor
                 return m_poTabPage.GetMainForm();
             else
                 return null;
+        }
+
+        /// <summary>
+        /// True while the host suppresses dialogs (ITabbedSyntaxEditor.SuppressDialogs).
+        /// </summary>
+        internal bool HostSuppressesDialogs
+        {
+            get
+            {
+                ToTabbedSyntaxEditor mainForm = GetMainForm();
+                return mainForm != null && mainForm.GetInterfaceManager() != null && mainForm.GetInterfaceManager().SuppressDialogs;
+            }
         }
 
         #endregion

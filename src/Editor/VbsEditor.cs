@@ -501,8 +501,8 @@ namespace TabbedSyntaxEditor.Editor
         {
             try
             {
-                // A missing file or an UNKNOWN encoding skips the load but still returns true.
-                // Only an exception gives false.
+                // A missing file or an UNKNOWN encoding skips the load and gives false, as an
+                // exception does.
                 if (System.IO.File.Exists(sgFileName) && encoding != eEncoding.UNKNOWN)
                 {
                     LangAddOn.SyntaxDocument.ToSyntaxEditorDoc toDoc = this.Document as LangAddOn.SyntaxDocument.ToSyntaxEditorDoc;
@@ -533,6 +533,10 @@ namespace TabbedSyntaxEditor.Editor
                         toDoc.CustomHighlightEnabled = bOrgCustomHighlightEnabled;
                     }
                     editorManager.ActivateFileModificationWatch(this.Document.Filename);
+                }
+                else
+                {
+                    return false;
                 }
             }
             catch
@@ -972,9 +976,8 @@ namespace TabbedSyntaxEditor.Editor
                         DocumentLine line = this.Document.Lines[value];
                         if (line != null)
                         {
-                            // The caret keeps its column on the new row. If the column is beyond
-                            // the end of that line, the offset can run into the next line.
-                            this.Caret.Offset = line.StartOffset + iCol;
+                            // The caret keeps its column on the new row, at most the line's end.
+                            this.Caret.Offset = line.StartOffset + Math.Min(iCol, line.Length);
                         }
                     }
                 }
@@ -1006,10 +1009,9 @@ namespace TabbedSyntaxEditor.Editor
                     if (line != null)
                     {
                         int iLineStart = line.StartOffset;
-                        // The new column must stay before the line's end offset, so the caret
-                        // cannot be put at or past the end of the line. Values out of range are
-                        // ignored without an error.
-                        if (value >= 0 && (value + iLineStart) < line.EndOffset)
+                        // The new column may be the line's end, not past it. Values out of range
+                        // are ignored without an error.
+                        if (value >= 0 && (value + iLineStart) <= line.EndOffset)
                         {
                             this.Caret.Offset = (value + iLineStart);
                         }
@@ -1306,7 +1308,8 @@ namespace TabbedSyntaxEditor.Editor
                 {
                     sgLines += "-" + lastLine.ToString();
                 }
-                sgError = Resource.CodeLine + "<" + sgLines + ">: " + err.Message;
+                int column = this.Document.OffsetToPosition(err.TextRange.FirstOffset).Character + 1;
+                sgError = Resource.CodeLine.Replace("{Line:D}", firstLine.ToString()).Replace("{Column:D}", column.ToString()) + "<" + sgLines + ">: " + err.Message;
             }
             return sgError;
         }
@@ -1317,8 +1320,8 @@ namespace TabbedSyntaxEditor.Editor
             SyntaxError err = this.GetError(nIndex);
             if (err != null)
             {
-                // Unlike the description, which is 1-based, this line number is 0-based.
-                line = this.Document.OffsetToPosition(err.TextRange.FirstOffset).Line;
+                // 1-based, like the description and the other line numbers of the host.
+                line = this.Document.OffsetToPosition(err.TextRange.FirstOffset).Line + 1;
             }
             return line;
         }

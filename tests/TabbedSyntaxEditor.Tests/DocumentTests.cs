@@ -131,19 +131,24 @@ namespace TabbedSyntaxEditor.Tests
             Directory.CreateDirectory(dir);
             string path = Path.Combine(dir, "in.vbs");
             File.WriteAllText(path, "a = \u00e4\r\nb", Encoding.Unicode);
+            File.SetAttributes(path, FileAttributes.ReadOnly);
             try
             {
                 using (Sheet s = new Sheet())
                 {
+                    Assert.False(s.Doc.Load(Path.Combine(dir, "missing.vbs"), eEncoding.UTF8));
+                    Assert.False(s.Doc.Load(path, eEncoding.UNKNOWN));
                     Assert.True(s.Doc.Load(path, eEncoding.UNICODE));
                     Assert.Equal("a = \u00e4\nb", s.Doc.Text);
                     Assert.Equal(path, s.Doc.FileNamePath);
+                    Assert.True(s.Doc.FileWriteProtected);
                     Assert.False(s.Doc.Modified);
                     s.Type("x");
                     Assert.True(s.Doc.Modified);
 
                     Assert.True(s.Doc.SaveAs(Path.Combine(dir, "out.vbs"), eEncoding.UTF8));
                     Assert.False(s.Doc.Modified);
+                    Assert.False(s.Doc.FileWriteProtected);
                     Assert.True(s.Manager.SaveFile(Path.Combine(dir, "lf.vbs"), eEncoding.UNICODE, NILineTerminator.Newline));
 
                     Assert.Equal(Encoding.UTF8.GetPreamble(), File.ReadAllBytes(Path.Combine(dir, "out.vbs")).AsSpan(0, 3).ToArray());
@@ -203,6 +208,12 @@ namespace TabbedSyntaxEditor.Tests
                 s.Manager.GotoLine(50);
                 Assert.Equal(50, s.Doc.ActiveRow);
                 Assert.Equal(50 - (rows - 1) / 2, s.Doc.FirstVisibleRow);
+
+                s.Doc.ActiveRow = 100;
+                s.Doc.ActiveColumn = 9;
+                s.Doc.ActiveRow = 9;
+                Assert.Equal(9, s.Doc.ActiveRow);
+                Assert.Equal(7, s.Doc.ActiveColumn);
             }
         }
 
@@ -297,6 +308,19 @@ namespace TabbedSyntaxEditor.Tests
                 s.Key(Keys.Escape);
                 s.Type("z");
                 Assert.Equal("x foo\nfoo y\nz", s.Doc.Text);
+
+                // While the host suppresses dialogs, a find that fails shows no box.
+                s.Host.SuppressDialogs = true;
+                s.Editor.FindReplaceOptions.FindText = "absent";
+                int boxes = 0;
+                using (Timer closer = new Timer { Interval = 100 })
+                {
+                    closer.Tick += (sender, e) => Application.OpenForms.Cast<Form>().Where(f => f != s.Form).ToList().ForEach(f => { boxes++; f.Close(); });
+                    closer.Start();
+                    s.Key(Keys.F3);
+                    s.Key(Keys.Control | Keys.Shift | Keys.F3);
+                }
+                Assert.Equal(0, boxes);
             }
         }
 

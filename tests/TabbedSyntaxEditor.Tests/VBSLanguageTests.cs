@@ -122,8 +122,8 @@ namespace TabbedSyntaxEditor.Tests
                 IToSyntaxErrors errors = sheet.Doc.SyntaxErrors;
 
                 Assert.Equal(3, errors.Count);
-                Assert.Equal(new[] { 1, 3, 4 }, Enumerable.Range(0, 3).Select(errors.GetErrorLineNumber));
-                Assert.EndsWith("'If' without 'End If'", errors.GetErrorDescription(0));
+                Assert.Equal(new[] { 2, 4, 5 }, Enumerable.Range(0, 3).Select(errors.GetErrorLineNumber));
+                Assert.Equal("Line: 2 Col:3<2>: 'If' without 'End If'", errors.GetErrorDescription(0));
                 Assert.EndsWith("'Next' without 'For'", errors.GetErrorDescription(1));
                 Assert.EndsWith("Unterminated string constant", errors.GetErrorDescription(2));
             }

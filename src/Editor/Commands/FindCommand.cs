@@ -138,13 +138,14 @@ namespace TabbedSyntaxEditor.Editor.Commands
         }
 
         /// <summary>
-        /// Set before Execute to control whether the message boxes are shown.
+        /// Set before Execute to control whether the message boxes are shown; while the host
+        /// suppresses dialogs none is shown.
         /// </summary>
         public bool DisplayMessages
         {
             get
             {
-                return displayMessages;
+                return displayMessages && !editor.editorManager.HostSuppressesDialogs;
             }
             set
             {

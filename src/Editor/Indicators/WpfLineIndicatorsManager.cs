@@ -38,8 +38,8 @@ namespace TabbedSyntaxEditor.Editor.Indicators
         #region Methods
 
         /// <summary>
-        /// Always returns true and ignores enable. A line index outside the current snapshot throws
-        /// when the line is looked up.
+        /// Adds the indicator enabled or disabled; false for a type it does not add. A line index
+        /// outside the current snapshot throws when the line is looked up.
         /// </summary>
         public bool Add(eIndicatorType indicatorType, int documentLineIndex, bool enable)
         {
@@ -51,17 +51,21 @@ namespace TabbedSyntaxEditor.Editor.Indicators
                 case eIndicatorType.eBookmark:
                     // The tag records the line index as it was when added. LineNo does not follow
                     // later edits, while the indicator range does.
-                    indicatorManager.Add<CustomBookmarkIndicatorTagger, CustomBookmarkIndicatorTag>(line, new CustomBookmarkIndicatorTag(documentLineIndex));
+                    indicatorManager.Add<CustomBookmarkIndicatorTagger, CustomBookmarkIndicatorTag>(line, new CustomBookmarkIndicatorTag(documentLineIndex) { Enabled = enable });
                     break;
                 case eIndicatorType.eBreakpoint:
-                    indicatorManager.Add<CustomBreakpointIndicatorTagger, CustomBreakpointIndicatorTag>(line, new CustomBreakpointIndicatorTag(documentLineIndex));
+                    indicatorManager.Add<CustomBreakpointIndicatorTagger, CustomBreakpointIndicatorTag>(line, new CustomBreakpointIndicatorTag(documentLineIndex) { Enabled = enable });
                    
                     break;
                 case eIndicatorType.eCurrentStatement:
-                    indicatorManager.Add<CustomCurrentStatementIndicatorTagger, CustomCurrentStatementIndicatorTag>(line, new CustomCurrentStatementIndicatorTag(documentLineIndex));
+                    indicatorManager.Add<CustomCurrentStatementIndicatorTagger, CustomCurrentStatementIndicatorTag>(line, new CustomCurrentStatementIndicatorTag(documentLineIndex) { Enabled = enable });
                     break;
                 case eIndicatorType.eErrorLine:
-                   indicatorManager.Add<CustomErrorIndicatorTagger, CustomErrorIndicatorTag>(line, new CustomErrorIndicatorTag(documentLineIndex));
+                   indicatorManager.Add<CustomErrorIndicatorTagger, CustomErrorIndicatorTag>(line, new CustomErrorIndicatorTag(documentLineIndex) { Enabled = enable });
+                    break;
+                default:
+                    // Like the VBScript side, the other types are not added.
+                    result = false;
                     break;
             }
             
