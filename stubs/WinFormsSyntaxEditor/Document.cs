@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Text;
 
@@ -807,10 +808,21 @@ namespace ActiproSoftware.SyntaxEditor
     #region Tokens
 
     /// <summary>
+    /// A style the editor paints tokens in.
+    /// </summary>
+    public interface ITokenHighlightingStyle
+    {
+        /// <summary>The colour of the text.</summary>
+        Color ForeColor { get; }
+    }
+
+    /// <summary>
     /// A lexer token.
     /// </summary>
     public interface IToken
     {
+        /// <summary>The style the token is painted in; null paints it in the editor's ForeColor.</summary>
+        ITokenHighlightingStyle HighlightingStyle { get; }
         /// <summary>Token key set by the lexer, e.g. "Whitespace".</summary>
         string Key { get; }
         /// <summary>Numeric token ID of the lexer.</summary>
@@ -833,6 +845,7 @@ namespace ActiproSoftware.SyntaxEditor
             EndOffset = endOffset;
         }
 
+        public ITokenHighlightingStyle HighlightingStyle { get; set; }
         public string Key { get; }
         public int ID { get; }
         public int StartOffset { get; }

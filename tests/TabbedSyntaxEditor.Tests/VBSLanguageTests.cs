@@ -99,6 +99,22 @@ namespace TabbedSyntaxEditor.Tests
         }
 
         [Fact]
+        public void AKeywordAndAHostKeywordListWordTakeTheKeywordStylesColour()
+        {
+            using (Sheet sheet = new Sheet("Dim x\nShowPanel x"))
+            {
+                IToLanguage language = sheet.Host.Languages.GetLanguage(sheet.Key);
+                language.AddKeywordList("Commands", "KeywordStyle", IntelliHelper.eStyle.eFunction, "", "", "").AddKeyWord("ShowPanel");
+                Func<Color[]> colors = () => new[] { "Dim", "ShowPanel" }
+                    .Select(word => sheet.Editor.Document.Tokens.GetTokenAtOffset(sheet.Doc.Text.IndexOf(word)).HighlightingStyle.ForeColor).ToArray();
+
+                Assert.Equal(new[] { Color.Blue, Color.Blue }, colors());
+                language.GetHighlightingStyle("KeywordStyle").ForeColor = Color.Red;
+                Assert.Equal(new[] { Color.Red, Color.Red }, colors());
+            }
+        }
+
+        [Fact]
         public void ALanguageSetOnASheetLexesAndParsesIt()
         {
             using (Sheet sheet = new Sheet("Dim a\na = 1"))

@@ -78,12 +78,12 @@ namespace LangAddOn.Language
     public delegate string GetToolTipTextForTokenHandler(ActiproSoftware.SyntaxEditor.SyntaxEditor syntaxEditor, TokenContext forToken, bool bCoursorHoversSelection);
 
     /// <summary>
-    /// A highlighting style of a language.
+    /// A highlighting style of a language; the WinForms editor paints tokens in it.
     /// </summary>
-    public interface ILanguageHighlightStyle
+    public interface ILanguageHighlightStyle : ActiproSoftware.SyntaxEditor.ITokenHighlightingStyle
     {
         string Key { get; }
-        Color ForeColor { get; set; }
+        new Color ForeColor { get; set; }
     }
 
     /// <summary>

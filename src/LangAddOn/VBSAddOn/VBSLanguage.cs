@@ -93,6 +93,21 @@ namespace LangAddOn.VBSAddOn
             get { return m_HighlightingStyles; }
             set { m_HighlightingStyles = value ?? new LanguageHighlightStyles(); }
         }
+
+        /// <summary>
+        /// The style of a token: the one named by the HighlightKey of a keyword list holding the
+        /// identifier, else the one of its kind (DefaultStyle for the kinds without one).
+        /// </summary>
+        public ILanguageHighlightStyle GetTokenHighlight(IToken token, string tokenText)
+        {
+            string list = token.ID == VBSToken.Identifier ? IsKnownKeyWord(tokenText) : "";
+            string key = list != "" ? GetKeywordList(list).HighlightKey
+                : VBSToken.IsKeyword(token.ID) || VBSToken.IsModifier(token.ID) ? "KeywordStyle"
+                : token.ID == VBSToken.Comment ? "CommentStyle"
+                : token.ID == VBSToken.StringLiteral ? "StringStyle"
+                : token.ID == VBSToken.Number ? "NumberStyle" : "DefaultStyle";
+            return GetLanguageHighlight(key);
+        }
         #endregion
 
         #region Host questions

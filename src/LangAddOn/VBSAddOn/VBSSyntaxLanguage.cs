@@ -59,11 +59,21 @@ namespace LangAddOn.VBSAddOn
         }
 
         #region Language hooks
+        /// <summary>
+        /// The token with its style, looked up at each call so that a changed style or keyword
+        /// list shows at the next paint.
+        /// </summary>
         public override IToken GetTokenAtOffset(Document document, int offset)
         {
             List<IToken> tokens = GetParse(document).Tokens;
             int index = IndexOfToken(tokens, offset);
-            return index < 0 ? null : tokens[index];
+            if (index < 0)
+            {
+                return null;
+            }
+            Token token = (Token)tokens[index];
+            token.HighlightingStyle = m_poLanguage.GetTokenHighlight(token, document.GetTokenText(token));
+            return token;
         }
 
         /// <summary>
