@@ -969,6 +969,15 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         /// <summary>
+        /// The indentation that follows a line break typed at the caret (Enter, InsertLineBreakCommand),
+        /// asked before the break replaces the selection; "" for none.
+        /// </summary>
+        public virtual string GetLineBreakIndent(SyntaxEditor syntaxEditor)
+        {
+            return "";
+        }
+
+        /// <summary>
         /// Character-class scan: "Whitespace", "LineTerminator", "Identifier" or "Punctuation".
         /// </summary>
         internal static IToken ScanToken(string text, int offset)

@@ -695,7 +695,7 @@ namespace ActiproSoftware.SyntaxEditor
 
         internal void InsertLineBreak()
         {
-            InsertText("\n", DocumentModificationType.Typing);
+            InsertText("\n" + Doc.Language?.GetLineBreakIndent(Editor), DocumentModificationType.Typing);
         }
 
         internal void OpenLine(bool above)

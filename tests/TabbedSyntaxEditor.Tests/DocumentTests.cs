@@ -452,6 +452,26 @@ namespace TabbedSyntaxEditor.Tests
         }
 
         [Fact]
+        public void ReturnIndentsTheNewLineByTheSmartIndentMode()
+        {
+            using (Sheet s = new Sheet())
+            {
+                s.Doc.LanguageKey = s.Host.Languages.AddSUDVBSLanguage();
+                s.Doc.Settings.TabSpaceSize = 3;
+                s.Doc.Settings.ConvertTabToSpace = true;
+                foreach (LangAddOn.Interfaces.eSmartIndentMode mode in Enum.GetValues(typeof(LangAddOn.Interfaces.eSmartIndentMode)))
+                {
+                    s.Doc.Settings.SmartIndentMode = mode;
+                    s.Doc.Text = "  If x Then";
+                    s.Key(Keys.Control | Keys.End);
+                    s.Key(Keys.Return, '\r');
+                    s.Type("y");
+                    Assert.Equal("  If x Then\n" + new[] { "", "  ", "     ", "     " }[(int)mode] + "y", s.Doc.Text);
+                }
+            }
+        }
+
+        [Fact]
         public void ResetLineModificationStateClearsTheMarks()
         {
             using (Sheet s = new Sheet("a\nb\nc"))

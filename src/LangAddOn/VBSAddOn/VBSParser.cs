@@ -71,8 +71,34 @@ namespace LangAddOn.VBSAddOn
 
         public static VBSParseResult Parse(string text)
         {
-            VBSParser parser = new VBSParser(text);
             List<IToken> tokens = VBSToken.Tokenize(text);
+            VBSParser parser = Statements(text, tokens);
+            while (parser.m_Stack.Count > 0)
+            {
+                parser.Unclosed();
+            }
+            foreach (VBSSyntaxError error in parser.m_Errors.OrderBy(e => e.TextRange.StartOffset))
+            {
+                parser.m_Unit.SyntaxErrors.Add(error);
+            }
+            return new VBSParseResult { Text = text, Tokens = tokens, CompilationUnit = parser.m_Unit, Folds = parser.m_Folds };
+        }
+
+        /// <summary>
+        /// True when the text leaves a block open at its end, as a line with the start of a block
+        /// that the parse folds does before its closing statement is written.
+        /// </summary>
+        public static bool OpensBlock(string text)
+        {
+            return Statements(text, VBSToken.Tokenize(text)).m_Stack.Count > 0;
+        }
+
+        /// <summary>
+        /// Runs the statements of the tokens; the blocks still open are left on the stack.
+        /// </summary>
+        private static VBSParser Statements(string text, List<IToken> tokens)
+        {
+            VBSParser parser = new VBSParser(text);
             List<IToken> statement = new List<IToken>();
             foreach (IToken token in tokens)
             {
@@ -95,15 +121,7 @@ namespace LangAddOn.VBSAddOn
                 }
             }
             parser.Statement(statement);
-            while (parser.m_Stack.Count > 0)
-            {
-                parser.Unclosed();
-            }
-            foreach (VBSSyntaxError error in parser.m_Errors.OrderBy(e => e.TextRange.StartOffset))
-            {
-                parser.m_Unit.SyntaxErrors.Add(error);
-            }
-            return new VBSParseResult { Text = text, Tokens = tokens, CompilationUnit = parser.m_Unit, Folds = parser.m_Folds };
+            return parser;
         }
 
         #region Statements

@@ -58,6 +58,32 @@ namespace LangAddOn.VBSAddOn
             return result;
         }
 
+        #region Smart indent
+        /// <summary>
+        /// The new line's indentation by the editor's SmartIndentMode: none when Off, that of the
+        /// line up to the caret with Basic, and with Continuous and ActiveNextLine one level (a
+        /// tab, or TabSize spaces) more after a line that opens a block.
+        /// </summary>
+        public override string GetLineBreakIndent(SyntaxEditor syntaxEditor)
+        {
+            LangAddOn.Interfaces.ILanguageSettingsInterface settings = syntaxEditor as LangAddOn.Interfaces.ILanguageSettingsInterface;
+            if (settings == null || settings.SmartIndentMode == LangAddOn.Interfaces.eSmartIndentMode.Off)
+            {
+                return "";
+            }
+            Document document = syntaxEditor.Document;
+            int caret = syntaxEditor.SelectedView.Selection.StartOffset;
+            int lineStart = document.Lines[document.Lines.IndexOf(caret)].StartOffset;
+            string line = document.GetSubstring(lineStart, caret - lineStart);
+            string indent = line.Substring(0, line.Length - line.TrimStart(' ', '\t').Length);
+            if (settings.SmartIndentMode != LangAddOn.Interfaces.eSmartIndentMode.Basic && VBSParser.OpensBlock(line))
+            {
+                indent += document.AutoConvertTabsToSpaces ? new string(' ', document.TabSize) : "\t";
+            }
+            return indent;
+        }
+        #endregion
+
         #region Language hooks
         public override IToken GetTokenAtOffset(Document document, int offset)
         {
