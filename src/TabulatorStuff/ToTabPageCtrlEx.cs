@@ -142,6 +142,8 @@ namespace TabbedSyntaxEditor.TabulatorStuff
                         Multiline = false;
                     }
                     UpdateStyles();
+                    // The pages take the new display rectangle at once, not only at the next resize.
+                    OnSizeChanged(EventArgs.Empty);
                 }
             }
         }
@@ -690,6 +692,12 @@ namespace TabbedSyntaxEditor.TabulatorStuff
                     ed.PrepareClose();
                 }
 
+                // Focus leaves the page first: otherwise its removal moves the focus on while the
+                // selected index still counts the page (Mono's TabControl.OnEnter then throws).
+                if (trg.ContainsFocus)
+                {
+                    this.Focus();
+                }
                 // Reg.kante lösen
                 this.TabPages.Remove(this.TabPages[i]);
 
@@ -957,9 +965,11 @@ namespace TabbedSyntaxEditor.TabulatorStuff
         {
             if (IsValid)
             {
-                // Clears the pages without PrepareClose, without the remove events and without
-                // disposing.
-                m_poTabPageCtrl.TabPages.Clear();
+                // Each page is closed as Remove closes one, the last first.
+                for (int i = m_poTabPageCtrl.TabPages.Count - 1; i >= 0; i--)
+                {
+                    m_poTabPageCtrl.CloseTab(i);
+                }
             }
         }
 

@@ -53,20 +53,56 @@ namespace TabbedSyntaxEditor.Tests
         public void SheetsAreAddedActivatedAndRemoved()
         {
             Start();
+            m_Form.Show();
             IToSheets sheets = m_Host.Sheets;
             sheets.Add().Caption = "first";
             sheets.Add().Caption = "second";
+            sheets.Add().Caption = "third";
 
             Assert.Equal("second", sheets.ActivateSheet(2).Caption);
             Assert.Equal(2, sheets.ActiveSheet.Index);
             sheets.Item(1).Activate();
             Assert.Equal("first", sheets.ActiveSheet.Caption);
 
-            sheets.Remove(1);
-            Assert.Equal(1, sheets.Count);
-            Assert.Equal("second", sheets.Item(1).Caption);
-            sheets.RemoveAll();
-            Assert.Equal(0, sheets.Count);
+            // The active sheet, with the focus in its editor, is the last one.
+            sheets.ActivateSheet(3).Document.Activate();
+            sheets.Remove(3);
+            Assert.Equal(2, sheets.Count);
+            Assert.Equal("second", sheets.ActiveSheet.Caption);
+
+            // The strip shows at once, without a resize of the host.
+            Control page = Control.FromHandle(new IntPtr(m_Host.HWnd)).Controls[0].Controls[0];
+            sheets.TabsVisible = true;
+            Assert.True(page.Top > 0);
+            sheets.TabsVisible = false;
+            Assert.Equal(0, page.Top);
+
+            // A removed sheet's file is no longer watched.
+            string path = Path.GetTempFileName();
+            int changes = 0;
+            m_Host.OnDocumentExternalModification += (index, type) => changes++;
+            try
+            {
+                File.WriteAllText(path, "x = 1");
+                Assert.True(sheets.Item(2).Document.Load(path, eEncoding.UTF8));
+                sheets.ActiveSheet.Document.Activate();
+                sheets.RemoveAll();
+                Assert.Equal(0, sheets.Count);
+                Assert.Null(sheets.ActiveSheet);
+
+                File.SetLastWriteTime(path, DateTime.Now.AddMinutes(1));
+                File.AppendAllText(path, "\ny = 2");
+                for (int i = 0; i < 20; i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.Equal(0, changes);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
 
         [Fact]
