@@ -969,6 +969,13 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         /// <summary>
+        /// Called after a printable character was typed into the editor.
+        /// </summary>
+        public virtual void CharacterTyped(SyntaxEditor syntaxEditor, char character)
+        {
+        }
+
+        /// <summary>
         /// Character-class scan: "Whitespace", "LineTerminator", "Identifier" or "Punctuation".
         /// </summary>
         internal static IToken ScanToken(string text, int offset)
