@@ -204,6 +204,52 @@ namespace TabbedSyntaxEditor.Tests
         }
 
         [Fact]
+        public void CompletionAsksTheHostForObjectAndArgumentTypesWhenAllowed()
+        {
+            using (Sheet sheet = new Sheet("Set obj = Nothing\nobj.\nGetObj.\nF(x, "))
+            {
+                List<string> asked = new List<string>();
+                bool Answer(string question, out eVarVTType vtType, out string typeLibRef, out string progID)
+                {
+                    asked.Add(question);
+                    vtType = eVarVTType.VT_DISPATCH;
+                    typeLibRef = null;
+                    progID = "Scripting.FileSystemObject";
+                    return true;
+                }
+                sheet.Host.OnIdentifyIdentifier += (string identifier, out eIdentType identType) =>
+                {
+                    asked.Add("identifier " + identifier);
+                    identType = identifier == "obj" ? eIdentType.Variable : eIdentType.Function;
+                    return true;
+                };
+                sheet.Host.OnIdentifyVariable += (string identifier, out eVarVTType vtType, out string typeLibRef, out string progID) =>
+                    Answer("variable " + identifier, out vtType, out typeLibRef, out progID);
+                sheet.Host.OnIdentifyFunctionRetVal += (string identifier, out eVarVTType vtType, out string typeLibRef, out string progID) =>
+                    Answer("function " + identifier, out vtType, out typeLibRef, out progID);
+                sheet.Host.OnIdentifyFunctionArgumentType += (string function, int argIndex, out eVarVTType vtType, out string typeLibRef, out string progID) =>
+                    Answer("argument " + function + " " + argIndex, out vtType, out typeLibRef, out progID);
+                IToLanguage language = sheet.Host.Languages.GetLanguage(sheet.Key);
+                Action<string> completeAfter = part =>
+                {
+                    sheet.Editor.Caret.Offset = sheet.Doc.Text.IndexOf(part) + part.Length;
+                    sheet.Doc.CompleteWord();
+                };
+
+                language.AskHostForIdentifierTypeAllowed = true;
+                completeAfter("obj.");
+                completeAfter("GetObj.");
+                completeAfter("F(x, ");
+                language.AskHostForIdentifierTypeAllowed = false;
+                completeAfter("obj.");
+                completeAfter("F(x, ");
+
+                // The first argument has index 0.
+                Assert.Equal(new[] { "identifier obj", "variable obj", "identifier GetObj", "function GetObj", "argument F 1" }, asked);
+            }
+        }
+
+        [Fact]
         public void TheOutlineTreeOfAScript()
         {
             string script = "'#include \"Lib\", Global\nDim g\nSub Main\n  Dim x\nEnd Sub\nFunction Calc(a)\nEnd Function\nProperty Get Size\nEnd Property\nWend";

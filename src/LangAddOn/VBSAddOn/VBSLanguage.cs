@@ -21,6 +21,7 @@ namespace LangAddOn.VBSAddOn
         private LanguageHighlightStyles m_HighlightingStyles = new LanguageHighlightStyles();
         private SortedSet<string> m_TypeLibMembers = new SortedSet<string>(StringComparer.OrdinalIgnoreCase);
         private Dictionary<string, string> m_TypeLibTypes = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, SortedDictionary<string, string>> m_TypeLibTypeMembers = new Dictionary<string, SortedDictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>
         /// typeLibFilePath, when given, is loaded for IntelliSense; the default coclass is not
@@ -56,6 +57,21 @@ namespace LangAddOn.VBSAddOn
         public IEnumerable<string> TypeLibMembers
         {
             get { return m_TypeLibMembers; }
+        }
+
+        /// <summary>
+        /// The members (name and documentation) of the loaded type-library type that a host's
+        /// answer names by its ProgID's last part (a coclass offers those of its interfaces), or
+        /// null when there is no answer or no loaded type library has the type.
+        /// </summary>
+        public IDictionary<string, string> GetTypeMembers(TokenDefinition tokenDefinition)
+        {
+            SortedDictionary<string, string> members = null;
+            if (tokenDefinition != null)
+            {
+                m_TypeLibTypeMembers.TryGetValue(TypeName(tokenDefinition.ProgId), out members);
+            }
+            return members;
         }
 
         #region Highlighting styles
@@ -108,11 +124,15 @@ namespace LangAddOn.VBSAddOn
         public override bool IsKnownComObject(string sgProgId, out TokenDefinition rootTokenDefinition)
         {
             string typeLibPath;
-            string typeName = sgProgId == null ? "" : sgProgId.Substring(sgProgId.LastIndexOf('.') + 1);
-            rootTokenDefinition = m_TypeLibTypes.TryGetValue(typeName, out typeLibPath)
+            rootTokenDefinition = m_TypeLibTypes.TryGetValue(TypeName(sgProgId), out typeLibPath)
                 ? new TokenDefinition { VarType = eVarVTType.VT_DISPATCH, TypeLibRef = typeLibPath, ProgId = sgProgId }
                 : null;
             return rootTokenDefinition != null;
+        }
+
+        private static string TypeName(string sgProgId)
+        {
+            return sgProgId == null ? "" : sgProgId.Substring(sgProgId.LastIndexOf('.') + 1);
         }
 
         public override bool IsKnownIdentifierType(SyntaxEditor syntaxEditor, string sgObjIdent, out TokenDefinition oTokenDef)
@@ -166,6 +186,7 @@ namespace LangAddOn.VBSAddOn
         {
             SortedSet<string> members = new SortedSet<string>(StringComparer.OrdinalIgnoreCase);
             Dictionary<string, string> types = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            Dictionary<string, SortedDictionary<string, string>> typeMembers = new Dictionary<string, SortedDictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
             try
             {
                 foreach (string path in TlbPathOrRegKeyArr ?? new string[0])
@@ -175,7 +196,7 @@ namespace LangAddOn.VBSAddOn
                     {
                         return false;
                     }
-                    ReadTypeLib(typeLib, path, members, types);
+                    ReadTypeLib(typeLib, path, members, types, typeMembers);
                     Marshal.ReleaseComObject(typeLib);
                 }
             }
@@ -185,45 +206,78 @@ namespace LangAddOn.VBSAddOn
             }
             m_TypeLibMembers = members;
             m_TypeLibTypes = types;
+            m_TypeLibTypeMembers = typeMembers;
             return true;
         }
 
-        private static void ReadTypeLib(ComTypes.ITypeLib typeLib, string path, SortedSet<string> members, Dictionary<string, string> types)
+        /// <summary>
+        /// Reads the type names and their members into the flat set, and each type's members with
+        /// their documentation apart under the type's name.
+        /// </summary>
+        private static void ReadTypeLib(ComTypes.ITypeLib typeLib, string path, SortedSet<string> members, Dictionary<string, string> types, Dictionary<string, SortedDictionary<string, string>> typeMembers)
         {
             for (int i = 0; i < typeLib.GetTypeInfoCount(); i++)
             {
                 ComTypes.ITypeInfo typeInfo;
                 typeLib.GetTypeInfo(i, out typeInfo);
-                string name = DocName(typeInfo, -1);
+                string docString;
+                string name = DocName(typeInfo, -1, out docString);
                 types[name] = path;
                 members.Add(name);
-                IntPtr pAttr;
-                typeInfo.GetTypeAttr(out pAttr);
-                ComTypes.TYPEATTR attr = (ComTypes.TYPEATTR)Marshal.PtrToStructure(pAttr, typeof(ComTypes.TYPEATTR));
-                typeInfo.ReleaseTypeAttr(pAttr);
-                for (int f = 0; f < attr.cFuncs; f++)
-                {
-                    IntPtr pDesc;
-                    typeInfo.GetFuncDesc(f, out pDesc);
-                    int memberId = ((ComTypes.FUNCDESC)Marshal.PtrToStructure(pDesc, typeof(ComTypes.FUNCDESC))).memid;
-                    typeInfo.ReleaseFuncDesc(pDesc);
-                    members.Add(DocName(typeInfo, memberId));
-                }
-                for (int v = 0; v < attr.cVars; v++)
-                {
-                    IntPtr pDesc;
-                    typeInfo.GetVarDesc(v, out pDesc);
-                    int memberId = ((ComTypes.VARDESC)Marshal.PtrToStructure(pDesc, typeof(ComTypes.VARDESC))).memid;
-                    typeInfo.ReleaseVarDesc(pDesc);
-                    members.Add(DocName(typeInfo, memberId));
-                }
+                SortedDictionary<string, string> ownMembers = new SortedDictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+                ReadMembers(typeInfo, ownMembers);
+                typeMembers[name] = ownMembers;
+                members.UnionWith(ownMembers.Keys);
                 Marshal.ReleaseComObject(typeInfo);
             }
         }
 
-        private static string DocName(ComTypes.ITypeInfo typeInfo, int memberId)
+        /// <summary>
+        /// Adds the functions and variables of a type with their documentation; a coclass adds
+        /// those of the interfaces it implements, not of its event sources.
+        /// </summary>
+        private static void ReadMembers(ComTypes.ITypeInfo typeInfo, SortedDictionary<string, string> members)
         {
-            string name, docString, helpFile;
+            IntPtr pAttr;
+            typeInfo.GetTypeAttr(out pAttr);
+            ComTypes.TYPEATTR attr = (ComTypes.TYPEATTR)Marshal.PtrToStructure(pAttr, typeof(ComTypes.TYPEATTR));
+            typeInfo.ReleaseTypeAttr(pAttr);
+            string docString;
+            for (int f = 0; f < attr.cFuncs; f++)
+            {
+                IntPtr pDesc;
+                typeInfo.GetFuncDesc(f, out pDesc);
+                int memberId = ((ComTypes.FUNCDESC)Marshal.PtrToStructure(pDesc, typeof(ComTypes.FUNCDESC))).memid;
+                typeInfo.ReleaseFuncDesc(pDesc);
+                members[DocName(typeInfo, memberId, out docString)] = docString;
+            }
+            for (int v = 0; v < attr.cVars; v++)
+            {
+                IntPtr pDesc;
+                typeInfo.GetVarDesc(v, out pDesc);
+                int memberId = ((ComTypes.VARDESC)Marshal.PtrToStructure(pDesc, typeof(ComTypes.VARDESC))).memid;
+                typeInfo.ReleaseVarDesc(pDesc);
+                members[DocName(typeInfo, memberId, out docString)] = docString;
+            }
+            for (int j = 0; attr.typekind == ComTypes.TYPEKIND.TKIND_COCLASS && j < attr.cImplTypes; j++)
+            {
+                ComTypes.IMPLTYPEFLAGS flags;
+                typeInfo.GetImplTypeFlags(j, out flags);
+                int hRef;
+                typeInfo.GetRefTypeOfImplType(j, out hRef);
+                ComTypes.ITypeInfo implemented;
+                typeInfo.GetRefTypeInfo(hRef, out implemented);
+                if ((flags & ComTypes.IMPLTYPEFLAGS.IMPLTYPEFLAG_FSOURCE) == 0)
+                {
+                    ReadMembers(implemented, members);
+                }
+                Marshal.ReleaseComObject(implemented);
+            }
+        }
+
+        private static string DocName(ComTypes.ITypeInfo typeInfo, int memberId, out string docString)
+        {
+            string name, helpFile;
             int helpContext;
             typeInfo.GetDocumentation(memberId, out name, out docString, out helpContext, out helpFile);
             return name;

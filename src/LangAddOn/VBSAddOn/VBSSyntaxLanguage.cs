@@ -85,10 +85,36 @@ namespace LangAddOn.VBSAddOn
         }
 
         /// <summary>
-        /// Offers the keywords, the auto-complete keyword lists, the type-library members and the
-        /// document's identifiers, and completes the word before the caret.
+        /// Completes the word before the caret (see CompleteWord).
         /// </summary>
         public override void IntelliPromptCompleteWord(SyntaxEditor syntaxEditor)
+        {
+            CompleteWord(syntaxEditor, false);
+        }
+
+        /// <summary>
+        /// A '.' typed after a name (not in a string or comment) opens the members of the type
+        /// the host answers for the name.
+        /// </summary>
+        public override void CharacterTyped(SyntaxEditor syntaxEditor, char character)
+        {
+            if (character == '.')
+            {
+                List<IToken> tokens = GetParse(syntaxEditor.Document).Tokens;
+                if (IsDot(syntaxEditor.Document, tokens[IndexOfToken(tokens, syntaxEditor.Caret.Offset - 1)]))
+                {
+                    CompleteWord(syntaxEditor, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Completes the word before the caret. After "name." or in a call's argument list, a
+        /// type the host answers (see TypeMembersBefore) narrows the list to that type's members;
+        /// otherwise it offers the keywords, the auto-complete keyword lists, the type-library
+        /// members and the document's identifiers, or nothing with bTypeMembersOnly.
+        /// </summary>
+        private void CompleteWord(SyntaxEditor syntaxEditor, bool bTypeMembersOnly)
         {
             Document document = syntaxEditor.Document;
             string text = document.Text;
@@ -98,33 +124,23 @@ namespace LangAddOn.VBSAddOn
             {
                 start--;
             }
+            List<IToken> tokens = GetParse(document).Tokens;
+            IDictionary<string, string> members = start == 0 ? null : TypeMembersBefore(syntaxEditor, tokens, IndexOfToken(tokens, start - 1));
             SortedDictionary<string, IntelliPromptMemberListItem> items = new SortedDictionary<string, IntelliPromptMemberListItem>(StringComparer.OrdinalIgnoreCase);
-            foreach (string keyword in VBSToken.Keywords)
+            if (members != null)
             {
-                AddItem(items, keyword, IntelliHelper.eStyle.eKeyword, null);
-            }
-            foreach (string modifier in VBSToken.Modifiers)
-            {
-                AddItem(items, modifier, IntelliHelper.eStyle.eKeyword, null);
-            }
-            foreach (KeyWordList list in m_poLanguage.KeyWordLists)
-            {
-                foreach (string keyword in list.AutoComplete ? list.KeyWords : new string[0])
+                foreach (KeyValuePair<string, string> member in members)
                 {
-                    AddItem(items, keyword, list.Style, list.Comment);
+                    AddItem(items, member.Key, IntelliHelper.eStyle.eFunction, member.Value);
                 }
             }
-            foreach (string member in m_poLanguage.TypeLibMembers)
+            else if (bTypeMembersOnly)
             {
-                AddItem(items, member, IntelliHelper.eStyle.eFunction, null);
+                return;
             }
-            foreach (IToken token in GetParse(document).Tokens)
+            else
             {
-                // The word being typed is no candidate for itself.
-                if (token.ID == VBSToken.Identifier && (token.StartOffset != start || start == caret))
-                {
-                    AddItem(items, document.GetTokenText(token), IntelliHelper.eStyle.eVariable, null);
-                }
+                AddAllItems(items, document, tokens, start, caret);
             }
             IntelliPromptMemberList memberList = syntaxEditor.IntelliPrompt.MemberList;
             memberList.Items.Clear();
@@ -134,7 +150,8 @@ namespace LangAddOn.VBSAddOn
 
         /// <summary>
         /// Shows the host's tooltip for the identifier at the offset; after a '.' the token is
-        /// the object expression up to the identifier, such as "obj.Item".
+        /// the object expression up to the identifier, such as "obj.Item". Without a tooltip,
+        /// "name.Member" shows the member's documentation from the type the host answers for name.
         /// </summary>
         public override void IntelliPromptQuickInfo(SyntaxEditor syntaxEditor, int offset)
         {
@@ -144,19 +161,20 @@ namespace LangAddOn.VBSAddOn
             {
                 return;
             }
-            int first = index;
-            while (first >= 2 && IsDot(syntaxEditor.Document, tokens[first - 1]) && tokens[first - 2].ID == VBSToken.Identifier)
-            {
-                first -= 2;
-            }
+            int first = ExpressionStart(syntaxEditor.Document, tokens, index);
             TokenContext context = new TokenContext
             {
-                Identifier = syntaxEditor.Document.GetSubstring(tokens[first].StartOffset, tokens[index].EndOffset - tokens[first].StartOffset),
+                Identifier = ExpressionText(syntaxEditor.Document, tokens, index),
                 IsObjectExpression = first < index || first > 0 && IsDot(syntaxEditor.Document, tokens[first - 1]),
             };
             TextSelectionRange selection = syntaxEditor.SelectedView.Selection;
             bool hoversSelection = selection.Length > 0 && offset >= selection.StartOffset && offset < selection.EndOffset;
             string toolTip = m_poLanguage.GetToolTipTextForToken(syntaxEditor, context, hoversSelection);
+            IDictionary<string, string> members = string.IsNullOrEmpty(toolTip) && first < index ? TypeMembersBefore(syntaxEditor, tokens, index - 1) : null;
+            if (members != null)
+            {
+                members.TryGetValue(syntaxEditor.Document.GetTokenText(tokens[index]), out toolTip);
+            }
             if (!string.IsNullOrEmpty(toolTip))
             {
                 syntaxEditor.IntelliPrompt.QuickInfo.Show(tokens[index].StartOffset, toolTip);
@@ -198,6 +216,95 @@ namespace LangAddOn.VBSAddOn
             {
                 items.Add(text, new IntelliPromptMemberListItem(text, (int)style, description));
             }
+        }
+
+        private void AddAllItems(SortedDictionary<string, IntelliPromptMemberListItem> items, Document document, List<IToken> tokens, int start, int caret)
+        {
+            foreach (string keyword in VBSToken.Keywords)
+            {
+                AddItem(items, keyword, IntelliHelper.eStyle.eKeyword, null);
+            }
+            foreach (string modifier in VBSToken.Modifiers)
+            {
+                AddItem(items, modifier, IntelliHelper.eStyle.eKeyword, null);
+            }
+            foreach (KeyWordList list in m_poLanguage.KeyWordLists)
+            {
+                foreach (string keyword in list.AutoComplete ? list.KeyWords : new string[0])
+                {
+                    AddItem(items, keyword, list.Style, list.Comment);
+                }
+            }
+            foreach (string member in m_poLanguage.TypeLibMembers)
+            {
+                AddItem(items, member, IntelliHelper.eStyle.eFunction, null);
+            }
+            foreach (IToken token in tokens)
+            {
+                // The word being typed is no candidate for itself.
+                if (token.ID == VBSToken.Identifier && (token.StartOffset != start || start == caret))
+                {
+                    AddItem(items, document.GetTokenText(token), IntelliHelper.eStyle.eVariable, null);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The members of the type the host answers for the place that the token at index ends:
+        /// after a '.' the object expression before it (IsKnownIdentifierType), otherwise the
+        /// 0-based argument of the call whose open argument list holds it
+        /// (IsKnownFunctionParamIdentifierType); null without an answer that a loaded type library
+        /// knows.
+        /// </summary>
+        private IDictionary<string, string> TypeMembersBefore(SyntaxEditor syntaxEditor, List<IToken> tokens, int index)
+        {
+            Document document = syntaxEditor.Document;
+            TokenDefinition definition = null;
+            if (IsDot(document, tokens[index]))
+            {
+                if (index > 0 && tokens[index - 1].ID == VBSToken.Identifier)
+                {
+                    m_poLanguage.IsKnownIdentifierType(syntaxEditor, ExpressionText(document, tokens, index - 1), out definition);
+                }
+                return m_poLanguage.GetTypeMembers(definition);
+            }
+            int depth = 0;
+            int argIndex = 0;
+            for (int i = index; i > 0 && tokens[i].ID != VBSToken.LineTerminator; i--)
+            {
+                string punctuation = tokens[i].ID == VBSToken.Punctuation ? document.GetTokenText(tokens[i]) : "";
+                if (punctuation == "(" && depth == 0)
+                {
+                    if (tokens[i - 1].ID == VBSToken.Identifier)
+                    {
+                        m_poLanguage.IsKnownFunctionParamIdentifierType(syntaxEditor, ExpressionText(document, tokens, i - 1), argIndex, out definition);
+                    }
+                    break;
+                }
+                depth += punctuation == ")" ? 1 : punctuation == "(" ? -1 : 0;
+                argIndex += punctuation == "," && depth == 0 ? 1 : 0;
+            }
+            return m_poLanguage.GetTypeMembers(definition);
+        }
+
+        /// <summary>
+        /// The index of the first token of the object expression (such as "a.b.c") that ends with
+        /// the identifier at index.
+        /// </summary>
+        private static int ExpressionStart(Document document, List<IToken> tokens, int index)
+        {
+            int first = index;
+            while (first >= 2 && IsDot(document, tokens[first - 1]) && tokens[first - 2].ID == VBSToken.Identifier)
+            {
+                first -= 2;
+            }
+            return first;
+        }
+
+        private static string ExpressionText(Document document, List<IToken> tokens, int index)
+        {
+            int first = ExpressionStart(document, tokens, index);
+            return document.GetSubstring(tokens[first].StartOffset, tokens[index].EndOffset - tokens[first].StartOffset);
         }
 
         private static void CollectCollapsedLines(Document document, OutliningNode node, HashSet<int> lines)
