@@ -526,9 +526,7 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
             PrintDialog printDialog = new PrintDialog();
 
             // Without the dialog, or while the host suppresses dialogs, the default queue prints.
-            ToTabbedSyntaxEditor mainForm = editorManager.GetMainForm();
-            bool suppressDialogs = mainForm != null && mainForm.GetInterfaceManager() != null && mainForm.GetInterfaceManager().SuppressDialogs;
-            if (showDialog && !suppressDialogs && !(printDialog.ShowDialog() == true))
+            if (showDialog && !editorManager.HostSuppressesDialogs && !(printDialog.ShowDialog() == true))
                 return false;
 
             // The page size is swapped to the printer's printable area only while the fixed
