@@ -77,9 +77,9 @@ namespace TabbedSyntaxEditor
                     int visibleLines = view.VisibleViewLines.Count;
 
                     // Any change to text, flags, direction, scope or search type starts a new
-                    // search and resets the wrap start below.
+                    // search and resets the wrap start below. The options are kept only once a
+                    // hit has set that start, so a search that found nothing counts as new again.
                     newSearch = !FindHelper.FindReplaceOptionsEqual(lastOptions, editor.FindReplaceOptions);
-                    lastOptions = FindHelper.CopyFindReplaceOptions(editor.FindReplaceOptions);
 
                     var options = FindHelper.ConvertFindReplaceOptions(editor.FindReplaceOptions);
                     LastFindReplaceResultSet = view.Searcher.FindNext(options);
@@ -93,6 +93,7 @@ namespace TabbedSyntaxEditor
                             // are ignored.
                             TextSnapshotRange result = LastFindReplaceResultSet.Results[0].FindSnapshotRange;
                             searchStart = new TextSnapshotOffset(result.Snapshot, result.StartOffset);
+                            lastOptions = FindHelper.CopyFindReplaceOptions(editor.FindReplaceOptions);
                         }
 
                         // Scroll the next occurrence into view with some padding if it's within

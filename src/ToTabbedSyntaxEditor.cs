@@ -23,6 +23,10 @@ namespace TabbedSyntaxEditor
         /// </summary>
         private ToTabbedSyntaxEditorInt m_poInterfaceManager;
         private TabbedSyntaxEditor.Languages.ToLanguages m_poLanguages;
+        /// <summary>
+        /// Controls created and not yet prepared for closing; they share the ambient dispatcher.
+        /// </summary>
+        private static int s_nOpenControls;
 
         /// <summary>
         /// Both ambient providers are read once and cached by the syntax editor, so they must be
@@ -36,6 +40,7 @@ namespace TabbedSyntaxEditor
             // it is retrieved once and stored in a private field
             if (AmbientParseRequestDispatcherProvider.Dispatcher == null)
                 AmbientParseRequestDispatcherProvider.Dispatcher = new ThreadedParseRequestDispatcher();
+            s_nOpenControls++;
 
 
             // make sure that we have an existing folder for the syntax editor
@@ -91,7 +96,8 @@ namespace TabbedSyntaxEditor
             // !!! crashes DIAdem: originaly we have stopped the completion thread here as well,
             // however python code completion freezes the program when one language tab is closed and another remains open
             IParseRequestDispatcher disp = AmbientParseRequestDispatcherProvider.Dispatcher;
-            if (disp != null)
+            // Only the last open control disposes the dispatcher; the others still use it.
+            if (--s_nOpenControls == 0 && disp != null)
             {
                 // The ambient dispatcher is cleared before disposing it, so no later caller picks
                 // up a disposed dispatcher. A later constructor then creates a fresh one.

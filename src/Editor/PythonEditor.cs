@@ -475,7 +475,9 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
             DefaultExt = "py",
             FileName = m_sgRootPath
         };
-        saveFileDialog.ShowDialog(MainControl);
+        // A cancelled dialog loads nothing.
+        if (saveFileDialog.ShowDialog(MainControl) != System.Windows.Forms.DialogResult.OK)
+            return false;
 
         eEncoding encoding = eEncoding.UTF8;
         string? fileNamePath = saveFileDialog.FileName;
@@ -697,9 +699,10 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
             findReplaceForm = new WpfFindReplaceForm(syntaxeditor, FindReplaceOptions);
             findReplaceForm.OnShowHelp += new ShowHelpEventHandler(editorManager.RaiseOnShowHelp);
         }
-        // A new form is built for each call, because the field is cleared once the modal dialog
-        // closes.
+        // A new form is built for each call, because the form is disposed and the field cleared
+        // once the modal dialog closes.
         findReplaceForm.ShowDialog(MainControl);
+        findReplaceForm.Dispose();
         findReplaceForm = null;
     }
 
@@ -728,6 +731,7 @@ public partial class PythonEditor : ILanguageEditor, IDisposable
     {
         WpfStyleEditorForm styleEditorForm = new WpfStyleEditorForm(syntaxeditor);
         styleEditorForm.ShowDialog(MainControl);
+        styleEditorForm.Dispose();
     }
 
     private void SyntaxEditor_ContextMenuRequested(object sender, System.Windows.Controls.ContextMenuEventArgs e)

@@ -359,6 +359,7 @@ namespace TabbedSyntaxEditor.Editor
                     this.FileWatcher.Deleted -= this.m_fileSystemWatcher_Deleted_Handler;
                     this.FileWatcher.Renamed -= this.m_fileSystemWatcher_Renamed_Handler;
                     this.FileWatcher.Changed -= this.m_fileSystemWatcher_Changed_Handler;
+                    this.FileWatcher.Dispose();
                     this.FileWatcher = null;
                 }
                 // The baseline is taken before watching starts, so the file's current state never
@@ -543,6 +544,7 @@ namespace TabbedSyntaxEditor.Editor
             // window.
             oGP.ShowDialog(MainControl);
             oGP.OnShowHelp -= helpHandler;
+            oGP.Dispose();
         }
 
         #region Show TypeLibDlg
@@ -557,6 +559,7 @@ namespace TabbedSyntaxEditor.Editor
             if (oTK.ShowDialog(MainControl) == DialogResult.OK)
                 retVal = oTK.SelectedElements;
             oTK.OnShowHelp -= helpHandler;
+            oTK.Dispose();
             return retVal;
         }
 

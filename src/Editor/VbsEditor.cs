@@ -288,8 +288,9 @@ namespace TabbedSyntaxEditor.Editor
                 this.findReplaceForm.OnShowHelp += new ShowHelpEventHandler(editorManager.RaiseOnShowHelp);
             }
             this.findReplaceForm.ShowDialog(this);
-            // The form is dropped after each modal run, so every call builds a new form with the
+            // The form is disposed after each modal run, so every call builds a new form with the
             // current options.
+            this.findReplaceForm.Dispose();
             this.findReplaceForm = null;
         }
 
@@ -318,18 +319,19 @@ namespace TabbedSyntaxEditor.Editor
         {
             GUI.StyleEditorForm ssd = new GUI.StyleEditorForm(this);
             ssd.ShowDialog(this);
+            ssd.Dispose();
         }
 
         #region Event Handling
         void SyntaxEditor_KeyDown(object sender, KeyEventArgs e)
         {
             // Key codes 112 to 135 are F1 to F24, and 33 to 47 are the navigation and edit keys,
-            // Page Up through Help. These keys, and any key pressed with Control, Shift or Alt, go
-            // to the host first. If the host handles the key, the editor does not.
+            // Page Up through Help. These keys, Escape, and any key pressed with Control, Shift or
+            // Alt, go to the host first. If the host handles the key, the editor does not.
             if ((Control.ModifierKeys & Keys.Control) == Keys.Control ||
                    (Control.ModifierKeys & Keys.Shift) == Keys.Shift ||
                    (Control.ModifierKeys & Keys.Alt) == Keys.Alt ||
-                   (Control.ModifierKeys & Keys.Escape) == Keys.Escape ||
+                   e.KeyCode == Keys.Escape ||
                    ((int)e.KeyCode >= 112 && (int)e.KeyCode <= 135) || ((int)e.KeyCode >= 33 && (int)e.KeyCode <= 47))
             {
                 e.Handled = editorManager.RaiseOnSpecialKeyDown(e.KeyData);
@@ -488,9 +490,9 @@ namespace TabbedSyntaxEditor.Editor
             OpenFileDialog oDlg = new OpenFileDialog();
             oDlg.DefaultExt = "vbs";
             oDlg.FileName = m_sgRootPath;
-            // The dialog result is not checked. On cancel, FileName keeps the startup path, and
-            // the existence check in the overload decides what happens.
-            oDlg.ShowDialog(this);
+            // A cancelled dialog loads nothing.
+            if (oDlg.ShowDialog(this) != DialogResult.OK)
+                return false;
 
             eEncoding encoding = eEncoding.UTF8;
             string sgFile = oDlg.FileName;
@@ -511,14 +513,24 @@ namespace TabbedSyntaxEditor.Editor
                     Boolean bOrgCustomHighlightEnabled = toDoc.CustomHighlightEnabled;
                     if (toDoc != null)
                     {
-                        // Custom highlighting is off while loading and is restored only when the
-                        // load succeeds. If the load throws, it stays off.
+                        // Custom highlighting is off while loading and is restored when the load
+                        // ends, also when it throws.
                         toDoc.CustomHighlightEnabled = false;
                     }
 
                     this.UnicodeEnabled = (encoding != eEncoding.ASCII);
                     System.Text.Encoding enc = ToSyntaxEditor.GetEncodingForEnum(encoding);
-                    this.Document.LoadFile(sgFileName, enc);
+                    try
+                    {
+                        this.Document.LoadFile(sgFileName, enc);
+                    }
+                    finally
+                    {
+                        if (toDoc != null)
+                        {
+                            toDoc.CustomHighlightEnabled = bOrgCustomHighlightEnabled;
+                        }
+                    }
 
                     m_FileEncoding = encoding;
 
@@ -528,10 +540,6 @@ namespace TabbedSyntaxEditor.Editor
                     }
 
                     editorManager.RaiseOnDocumentStateChanged(true);
-                    if (toDoc != null)
-                    {
-                        toDoc.CustomHighlightEnabled = bOrgCustomHighlightEnabled;
-                    }
                     editorManager.ActivateFileModificationWatch(this.Document.Filename);
                 }
                 else

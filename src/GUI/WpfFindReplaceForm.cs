@@ -454,7 +454,7 @@ namespace TabbedSyntaxEditor.GUI {
                     { TextSnapshotRange tmpr = res.FindSnapshotRange; ln = tmpr.StartLine; }
                     // The bookmark goes on the line where the match starts, even when the match
                     // spans several lines.
-                    if (!linesWithBookmarks.Contains(ln.Index))
+                    if (linesWithBookmarks.Add(ln.Index))
                         syntaxEditor.Document.IndicatorManager.Add<CustomBookmarkIndicatorTagger, CustomBookmarkIndicatorTag>(ln, new CustomBookmarkIndicatorTag(ln.Index));
                 }
             }

@@ -47,18 +47,15 @@ namespace TabbedSyntaxEditor.TabulatorStuff
             leftRightImages = new ImageList();
             leftRightImages.ImageSize = new Size(16, 16);
 
-            // HideTabs is always true at this point, so the arrow image strip is never loaded here
-            // and leftRightImages stays empty.
-            if (!HideTabs)
+            // The arrow image strip is loaded although the strip starts hidden, so the arrows
+            // have their images once the tabs are shown.
+            Bitmap ico = TabbedSyntaxEditor.Resource.TabIcons;
+            if (ico != null)
             {
-                Bitmap ico = TabbedSyntaxEditor.Resource.TabIcons;
-                if (ico != null)
-                {
-                    // White pixels in the strip become transparent before it is split into 16x16
-                    // images, so they let the button background show through.
-                    ico.MakeTransparent(Color.White);
-                    leftRightImages.Images.AddStrip((Image)ico);
-                }
+                // White pixels in the strip become transparent before it is split into 16x16
+                // images, so they let the button background show through.
+                ico.MakeTransparent(Color.White);
+                leftRightImages.Images.AddStrip((Image)ico);
             }
 
             RegisterEvents();
@@ -382,6 +379,8 @@ namespace TabbedSyntaxEditor.TabulatorStuff
             stringFormat.LineAlignment = StringAlignment.Center;
             br = new SolidBrush(tabPage.ForeColor);
             g.DrawString(tabPage.Text, Font, br, tabTextArea, stringFormat);
+            br.Dispose();
+            stringFormat.Dispose();
         }
 
         /// <summary>
@@ -694,7 +693,9 @@ namespace TabbedSyntaxEditor.TabulatorStuff
 
                 // Focus leaves the page first: otherwise its removal moves the focus on while the
                 // selected index still counts the page (Mono's TabControl.OnEnter then throws).
-                if (trg.ContainsFocus)
+                // The page may hold the active control while another window has the focus.
+                ContainerControl container = GetContainerControl() as ContainerControl;
+                if (trg.ContainsFocus || (container != null && trg.Contains(container.ActiveControl)))
                 {
                     this.Focus();
                 }
@@ -708,7 +709,10 @@ namespace TabbedSyntaxEditor.TabulatorStuff
 
 
                 // zerstörung
-                ed.Dispose();
+                if (ed != null)
+                {
+                    ed.Dispose();
+                }
                 trg.Dispose();
                 ed = null;
                 trg = null;
@@ -953,9 +957,12 @@ namespace TabbedSyntaxEditor.TabulatorStuff
                     {
                         m_poTabPageCtrl.CloseTab(nIndex - 1);
                     }
-                    // zerstörung
-                    ed.Dispose();
-                    ttp.Dispose();
+                    // zerstörung, unless the host vetoed the close and the page is still shown
+                    if (!m_poTabPageCtrl.TabPages.Contains(ttp))
+                    {
+                        ed.Dispose();
+                        ttp.Dispose();
+                    }
                     ed = null;
                 }
             }

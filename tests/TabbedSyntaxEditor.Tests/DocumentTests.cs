@@ -373,6 +373,8 @@ namespace TabbedSyntaxEditor.Tests
                 Assert.Equal(4, indicators.GetListOfType(eIndicatorType.eBookmark)[0].LineNo);
                 indicators.RemoveAllOfType(eIndicatorType.eBreakpoint);
                 Assert.False(indicators.Contains(eIndicatorType.eBreakpoint));
+                new LineIndicatorsManager(s.Editor).RemoveAt(3);
+                Assert.Empty(indicators.GetList());
             }
         }
 

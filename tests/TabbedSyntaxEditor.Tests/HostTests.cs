@@ -70,6 +70,14 @@ namespace TabbedSyntaxEditor.Tests
             Assert.Equal(2, sheets.Count);
             Assert.Equal("second", sheets.ActiveSheet.Caption);
 
+            // A sheet whose removal the tab control vetoes stays whole.
+            ToTabPageCtrlEx tabs = ((ToTabbedSyntaxEditor)Control.FromHandle(new IntPtr(m_Host.HWnd))).GetSheets();
+            tabs.OnPreRemoveTabPage = index => false;
+            sheets.Remove(2);
+            tabs.OnPreRemoveTabPage = null;
+            Assert.Equal(2, sheets.Count);
+            Assert.False(tabs.TabPages[1].IsDisposed);
+
             // The strip shows at once, without a resize of the host.
             Control page = Control.FromHandle(new IntPtr(m_Host.HWnd)).Controls[0].Controls[0];
             sheets.TabsVisible = true;
@@ -85,8 +93,14 @@ namespace TabbedSyntaxEditor.Tests
             {
                 File.WriteAllText(path, "x = 1");
                 Assert.True(sheets.Item(2).Document.Load(path, eEncoding.UTF8));
+                // The active sheet's editor keeps its place while another window has the focus.
                 sheets.ActiveSheet.Document.Activate();
-                sheets.RemoveAll();
+                using (Form other = new Form())
+                {
+                    other.Show();
+                    other.Focus();
+                    sheets.RemoveAll();
+                }
                 Assert.Equal(0, sheets.Count);
                 Assert.Null(sheets.ActiveSheet);
 
@@ -208,6 +222,12 @@ namespace TabbedSyntaxEditor.Tests
             Assert.Equal(new[] { "needle" }, m_Host.EditorEnvironment.AutoCompleteStringListFind);
             Assert.Equal("de-DE", m_Host.Locale);
             m_Host.GC_Collect();
+
+            // Closing another control leaves the shared parse dispatcher to this one.
+            ToTabbedSyntaxEditorInt other = new ToTabbedSyntaxEditorInt();
+            other.Create();
+            other.GC_PrepareClose();
+            Assert.NotNull(ActiproSoftware.Text.Parsing.AmbientParseRequestDispatcherProvider.Dispatcher);
             m_Host.Locale = "en-US";
         }
     }

@@ -65,8 +65,10 @@ namespace TabbedSyntaxEditor.Editor.Indicators
 		// \see TabbedSyntaxEditor.Indicators.LineIndicatorsManager for description
 		public void RemoveAt(/*[in] */int documentLineIndex)
 		{
-			// This forwards the value to the editor's RemoveAt.
-			sytaxEditor.Document.LineIndicators.RemoveAt(documentLineIndex);
+			// Removes every indicator on that document line; the collection's own RemoveAt takes a
+			// position in the collection, not a line.
+			foreach (ActiproSoftware.SyntaxEditor.LineIndicator line in sytaxEditor.Document.LineIndicators.GetIndicatorsForDocumentLine(documentLineIndex))
+				sytaxEditor.Document.LineIndicators.Remove(line);
 		}
 		
 
