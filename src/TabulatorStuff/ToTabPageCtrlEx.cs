@@ -951,19 +951,8 @@ namespace TabbedSyntaxEditor.TabulatorStuff
                 // A valid nIndex is 1..Count; 0 and negative values are ignored.
                 if (nIndex > 0 && (nIndex - 1) < m_poTabPageCtrl.TabPages.Count)
                 {
-                    ToTabPageEx ttp = m_poTabPageCtrl.GetTabPage((short)(nIndex - 1));
-                    ToSyntaxEditor ed = ttp.GetEditorCtrl();
-                    if (ttp != null)
-                    {
-                        m_poTabPageCtrl.CloseTab(nIndex - 1);
-                    }
-                    // zerstörung, unless the host vetoed the close and the page is still shown
-                    if (!m_poTabPageCtrl.TabPages.Contains(ttp))
-                    {
-                        ed.Dispose();
-                        ttp.Dispose();
-                    }
-                    ed = null;
+                    // CloseTab disposes the editor and the page once it has removed them.
+                    m_poTabPageCtrl.CloseTab(nIndex - 1);
                 }
             }
         }
